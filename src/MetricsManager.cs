@@ -1,0 +1,93 @@
+using UnityEngine;
+using System.Collections;
+using System.Text;
+using Boomlagoon.JSON;
+
+public class MetricsManager : MonoBehaviour {
+	private static MetricsManager instance;
+	
+	public static MetricsManager Instance {
+		get {
+			 return instance; 
+		}
+	}
+	
+	void Awake() {
+		instance = this;
+	}
+	
+	void Start () {
+		SendStartSession();
+	}
+	
+	void OnApplicationQuit () {
+		SendEndSession();
+	}
+	
+	public void Send (JSONArray data) {
+		JSONObject sessionData = new JSONObject();
+		sessionData.Add("userid", GetUserID());
+		sessionData.Add("universe", "steam");
+		sessionData.Add("game", "kopp");
+		sessionData.Add("data", data);
+		
+		Hashtable header = new Hashtable();
+		header.Add("Content-Type", "application/vnd.publisher.telemetry+json");
+		
+		WWW www = new WWW("http://api.telemetry.example/statistics/kopp", Encoding.ASCII.GetBytes(sessionData.ToString()), header);
+	}
+	
+	public void SendStartSession () {
+		JSONObject data = new JSONObject();
+		data.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
+		data.Add("event", "start-game");
+		
+		JSONObject data2 = new JSONObject();
+		data2.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
+		data2.Add("event", "meta");
+		data2.Add("game-language", Language.CurrentLanguage().ToString().ToLower());
+		
+		JSONObject data3 = new JSONObject();
+		data3.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
+		data3.Add("event", "meta");
+		data3.Add("os-language", Application.systemLanguage.ToString());
+		
+		JSONObject data4 = new JSONObject();
+		data4.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
+		data4.Add("event", "meta");
+		data4.Add("os-version", System.Environment.OSVersion.Platform.ToString());
+		
+		JSONArray sessionData = new JSONArray();
+		sessionData.Add(data);
+		sessionData.Add(data2);
+		sessionData.Add(data3);
+		sessionData.Add(data4);
+		Send(sessionData);
+	}
+	
+	public void SendEndSession () {
+		JSONObject data = new JSONObject();
+		data.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
+		data.Add("event", "exit-game");
+		data.Add("session-length", Mathf.RoundToInt(Time.realtimeSinceStartup));
+
+		JSONArray sessionData = new JSONArray();
+		sessionData.Add(data);
+		Send(sessionData);
+	}
+	
+	public void SendData (string id, string info) {
+		JSONObject data = new JSONObject();
+		data.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
+		data.Add("event", "game");
+		data.Add(id, info);
+
+		JSONArray sessionData = new JSONArray();
+		sessionData.Add(data);
+		Send(sessionData);
+	}
+	
+	private string GetUserID () {
+		return PlayerPrefs.GetString("uniqueUserID", System.DateTime.Now.ToString("o")+"-"+Random.Range(0, 10)+""+Random.Range(0, 10)+""+Random.Range(0, 10)+""+Random.Range(0, 10));
+	}
+}
