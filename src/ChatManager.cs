@@ -130,7 +130,7 @@ public class ChatManager : MonoBehaviour
             StartCoroutine(InstantiateBaloon(chatQueue.Dequeue()));
     }
 
-    public void RandomChat(ChatCategory category, float probability)
+    public void RandomChat(ChatCategory category, float probability = 1f)
     {
         RandomChat(category, probability, -1);
     }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Text;
 using ManagedSteam;
 using ManagedSteam.CallbackStructures;
-using Steamworks;
+using static Steamworks;
 
 public class GetGoldScreen : MonoBehaviour
 {

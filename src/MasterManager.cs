@@ -183,6 +183,11 @@ public class MasterManager : MonoBehaviour {
 		scr.SetActiveRecursively(true);
 	}
 	
+	public void ResetPlayers () {
+		ToggleMenu();
+		ScreenHelper.Instance.GetScreen("Panel-ResetPlayers").SetActiveRecursively(true);
+	}
+	
 	public void RedeemCode () {
 		GameObject scr = ScreenHelper.Instance.GetScreen("Panel-RedeemCode");
 		scr.SetActiveRecursively(true);

@@ -440,7 +440,7 @@ public class SaveManager : MonoBehaviour
 				
 				if (GameManager.Instance.currentQuest.hasMonster)
 				{
-					GameManager.Instance.currentQuest.monster = (Monster)GameLibrary.Instance.GetMonster(Crypt.Instance.getPlayerPrefs( 
+					GameManager.Instance.currentQuest.monster = (MonsterCharacter)GameLibrary.Instance.GetMonster(Crypt.Instance.getPlayerPrefs( 
 													GameManager.Instance.currentSavedGame + "QuestMonster" ));
 				}
 				

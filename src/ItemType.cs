@@ -1,0 +1,7 @@
+public enum ItemType
+{
+    Equipment,
+    Usable,
+    None = Equipment,
+    Gear = Equipment
+}

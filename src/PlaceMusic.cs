@@ -1,0 +1,6 @@
+public enum PlaceMusic
+{
+    Village,
+    OpenPlaces,
+    ClosedPlaces
+}

@@ -1,0 +1,8 @@
+public enum QuestState
+{
+    Started,
+    Completed,
+    Delivered,
+    Failed,
+    Restart
+}

@@ -1,0 +1,11 @@
+public enum QuestType
+{
+    Travel,
+    Slay,
+    Collect,
+    Battle,
+    Deliver,
+    Escort,
+    Rescue,
+    Hunt = Slay
+}

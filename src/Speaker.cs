@@ -1,0 +1,13 @@
+public enum Speaker
+{
+    Master,
+    Player,
+    Monster,
+    NPCLeft,
+    NPCRight,
+    Npc = NPCLeft,
+    MasterNpc = NPCRight,
+    Party = Player,
+    Enemy = Monster,
+    MasterPlayer = Master
+}

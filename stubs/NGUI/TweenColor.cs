@@ -1,0 +1,4 @@
+// Stand-in for NGUI's TweenColor: a color tween; does not animate.
+public class TweenColor : UITweener
+{
+}

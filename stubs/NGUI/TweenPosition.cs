@@ -1,0 +1,4 @@
+// Stand-in for NGUI's TweenPosition: a position tween; does not animate.
+public class TweenPosition : UITweener
+{
+}
