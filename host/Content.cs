@@ -18,26 +18,28 @@ public static class Content
         Skill nerd = MakeSkill("Passive_Nerd", SkillType.Passive, 0, "", s => s.extraXP = 0.1f);
         Skill hipster = MakeSkill("Passive_Hipster", SkillType.Passive, 0, "", s => s.critical = 0.05f);
         Skill grandma = MakeSkill("Passive_Grandma", SkillType.Passive, 0, "", s => { s.extraPotionEffect = 0.25f; s.lessPlayerCost = 0.1f; });
+        Skill rocker = MakeSkill("Passive_Rocker", SkillType.Passive, 0, "", s => s.aggro = 2);
+        Skill teacher = MakeSkill("Passive_Teacher", SkillType.Passive, 0, "", s => s.extraSkillDuration = 1);
         Skill guest = MakeSkill("Passive_SpecialGuest", SkillType.Passive, 0, "", s => s.lucky = 2);
-        foreach (Skill passive in new[] { nerd, hipster, grandma, guest }) passive.level = 1;
+        foreach (Skill passive in new[] { nerd, hipster, grandma, rocker, teacher, guest }) passive.level = 1;
         List<Skill> warrior = new List<Skill>
         {
-            MakeSkill("Skill_PowerStrike", SkillType.Active, 3, "attack", s => { s.performAttack = true; s.attackBonus = 0.3f; s.attackBonusPerLevel = 0.1f; s.extraAttackPerLevel = 0.1f; s.timeBetweenAttack = 0.3f; }),
-            MakeSkill("Skill_ShieldBash", SkillType.Active, 4, "attack", s => { s.performAttack = true; s.stun = 1; s.stunPerLevel = 0.2f; }),
-            MakeSkill("Skill_WarCry", SkillType.SelfBuff, 4, "buff", s => { s.duration = 2; s.durationPerLevel = 0.2f; s.attackStats = 3; s.attackStatsPerLevel = 1; s.aggro = 5; s.recoverMana = 1; }),
-            MakeSkill("Skill_Taunt", SkillType.Active, 3, "", s => { s.confused = 1; s.confusedPerLevel = 0.2f; }),
+            MakeSkill("PowerStrike", SkillType.Active, 3, "attack", s => { s.performAttack = true; s.attackBonus = 0.3f; s.attackBonusPerLevel = 0.1f; s.extraAttackPerLevel = 0.1f; s.timeBetweenAttack = 0.3f; }),
+            MakeSkill("ShieldBash", SkillType.Active, 4, "attack", s => { s.performAttack = true; s.stun = 1; s.stunPerLevel = 0.2f; }),
+            MakeSkill("WarCry", SkillType.SelfBuff, 4, "buff", s => { s.duration = 2; s.durationPerLevel = 0.2f; s.attackStats = 3; s.attackStatsPerLevel = 1; s.aggro = 5; s.recoverMana = 1; }),
+            MakeSkill("Taunt", SkillType.Active, 3, "", s => { s.confused = 1; s.confusedPerLevel = 0.2f; }),
         };
         List<Skill> cleric = new List<Skill>
         {
-            MakeSkill("Skill_Heal", SkillType.Active, 4, "heal", s => { s.heal = 12; s.healPerLevel = 4; s.recoverMana = 2; }),
-            MakeSkill("Skill_Fireball", SkillType.Active, 5, "fire", s => { s.damage = 8; s.damagePerLevel = 3; s.range = 1; s.dmgType = DamageType.Magical; s.effectOnEveryTarget = true; s.timeBeforeDamage = 0.3f; }),
-            MakeSkill("Skill_Lullaby", SkillType.Active, 4, "", s => { s.sleep = 2; s.sleepPerLevel = 0.2f; }),
-            MakeSkill("Skill_Resurrect", SkillType.Active, 8, "heal", s => s.resurect = true),
+            MakeSkill("Heal", SkillType.Active, 4, "heal", s => { s.heal = 12; s.healPerLevel = 4; s.recoverMana = 2; }),
+            MakeSkill("Fireball", SkillType.Active, 5, "fire", s => { s.damage = 8; s.damagePerLevel = 3; s.range = 1; s.dmgType = DamageType.Magical; s.effectOnEveryTarget = true; s.timeBeforeDamage = 0.3f; }),
+            MakeSkill("Lullaby", SkillType.Active, 4, "", s => { s.sleep = 2; s.sleepPerLevel = 0.2f; }),
+            MakeSkill("Resurrect", SkillType.Active, 8, "heal", s => s.resurect = true),
         };
-        Skill bite = MakeSkill("Skill_Bite", SkillType.Active, 2, "attack", s => { s.performAttack = true; s.attackBonus = 0.3f; });
-        Skill howl = MakeSkill("Skill_Howl", SkillType.Active, 3, "", s => s.confused = 1);
-        Skill call = MakeSkill("Skill_CallMinion", SkillType.Active, 3, "buff", s => s.summonMinion = true);
-        Skill breath = MakeSkill("Skill_FireBreath", SkillType.Active, 5, "fire", s => { s.damage = 10; s.damagePerLevel = 3; s.range = 6; s.dmgType = DamageType.Magical; });
+        Skill bite = MakeSkill("Bite", SkillType.Active, 2, "attack", s => { s.performAttack = true; s.attackBonus = 0.3f; });
+        Skill howl = MakeSkill("Howl", SkillType.Active, 3, "", s => s.confused = 1);
+        Skill call = MakeSkill("CallMinion", SkillType.Active, 3, "buff", s => s.summonMinion = true);
+        Skill breath = MakeSkill("FireBreath", SkillType.Active, 5, "fire", s => { s.damage = 10; s.damagePerLevel = 3; s.range = 6; s.dmgType = DamageType.Magical; });
 
         // Item modifiers (per level of the item), items, the classes' weapons and armours
         List<ItemModifier> prefixes = new List<ItemModifier> { MakeModifier("Sharp", m => m.attack = 0.5f), MakeModifier("Sturdy", m => m.hp = 2) };
@@ -56,7 +58,8 @@ public static class Content
             MakeItem("Amulet", ItemType.Equipment, 3, 60, i => { i.hp = 10; i.prefixes = new List<ItemModifier>(prefixes); i.sufixes = new List<ItemModifier>(sufixes); }),
         };
 
-        // Classes: stats and growth per level
+        // Classes: stats and growth per level; a class sits at the table once, so five of them (the last three
+        // share the first two's skills and gear)
         classes = new List<CharacterClass>
         {
             MakeClass("Warrior", 6, 2, 40, 10, 10, 3, 8, 5, 0.05f, warrior,
@@ -66,6 +69,12 @@ public static class Content
                 new[] { MakeItem("Staff_Wood", ItemType.Equipment, 1, 0, i => { i.attack = 1; i.mp = 5; }), MakeItem("Staff_Oak", ItemType.Equipment, 1, 0, i => { i.attack = 3; i.mp = 10; }), MakeItem("Staff_Holy", ItemType.Equipment, 2, 0, i => { i.attack = 5; i.mp = 18; i.recoverMana = 1; }) },
                 new[] { MakeItem("Robe_Cloth", ItemType.Equipment, 1, 0, i => { i.hp = 4; i.mp = 4; }), MakeItem("Robe_Silk", ItemType.Equipment, 1, 0, i => { i.hp = 8; i.resistMagical = 0.05f; }), MakeItem("Robe_Holy", ItemType.Equipment, 2, 0, i => { i.hp = 14; i.resistMagical = 0.1f; i.resistDivine = 0.1f; }) }),
         };
+        classes.Add(MakeClass("Rogue", 5, 2, 35, 9, 12, 3, 3, 8, 0.1f, new List<Skill> { warrior[0], cleric[2], warrior[3], warrior[2] },
+            classes[0].listWeapons.ToArray(), classes[1].listArmors.ToArray()));
+        classes.Add(MakeClass("Mage", 3, 1, 25, 6, 30, 7, 2, 3, 0.03f, new List<Skill> { cleric[1], cleric[2], cleric[0], warrior[3] },
+            classes[1].listWeapons.ToArray(), classes[1].listArmors.ToArray()));
+        classes.Add(MakeClass("Paladin", 5, 1.5f, 45, 11, 15, 4, 9, 3, 0.03f, new List<Skill> { warrior[1], cleric[0], warrior[2], cleric[3] },
+            classes[0].listWeapons.ToArray(), classes[0].listArmors.ToArray()));
         CharacterClass beast = MakeClass("Class_Beast", 3, 1.5f, 10, 6, 6, 2, 5, 4, 0.02f, new List<Skill>(), new Item[0], new Item[0]);
         CharacterClass boss = MakeClass("Class_Boss", 6, 2, 40, 15, 20, 5, 5, 3, 0.05f, new List<Skill>(), new Item[0], new Item[0]);
         boss.isBoss = true;
@@ -74,6 +83,7 @@ public static class Content
         players = new List<Character>
         {
             MakePlayer("Player-Nerd", nerd), MakePlayer("Player-Hipster", hipster), MakePlayer("Player-Grandma", grandma),
+            MakePlayer("Player-Rocker", rocker), MakePlayer("Player-Teacher", teacher),
             MakePlayer("Player-SpecialGuest", guest, "DLC_SpecialGuest"),
         };
         monsters = new List<Character>
@@ -117,13 +127,13 @@ public static class Content
             MakePlace<Place>("Place_Town", "place_town", village, 1, 5, 0.2f, 0.5f, new[] { "Place_Fields", "Place_Farmville" }, new string[0],
                 e => { e.haveInn = e.haveBlacksmith = e.haveEnchanter = e.haveStrangeGuy = true; e.canBattle = false; }),
             MakePlace<Place>("Place_Fields", "place_fields", open, 1, 5, 0.4f, 0.4f, new[] { "Place_Town", "Place_Forest" }, new[] { "MonsterRat", "MonsterWolf" }, e => e.haveMiningSpots = true),
-            MakePlace<Place>("Place_Forest", "place_forest", open, 3, 10, 0.6f, 0.5f, new[] { "Place_Fields", "Place_Cave", "Place_Lair" }, new[] { "MonsterGoblin", "MonsterGoblinChief" }, null),
+            MakePlace<Place>("Place_Forest", "place_forest", open, 3, 10, 0.6f, 0.5f, new[] { "Place_Fields", "Place_Cave" }, new[] { "MonsterGoblin", "MonsterGoblinChief" }, null),
             MakePlace<Dungeon>("Place_Cave", "place_cave", closed, 4, 15, 0.8f, 0.4f, new[] { "Place_Forest" }, new[] { "MonsterWolf", "MonsterGoblin" },
                 e => { e.isDungeon = true; e.canBattle = e.canRest = e.canTravel = false; }),
             MakePlace<Place>("Place_Lair", "place_lair", closed, 5, 0, 0.8f, 0.7f, new[] { "Place_Forest" }, new string[0], e => { e.canBattle = e.canRest = false; }),
             MakePlace<Place>("Place_Farmville", "place_farmville", village, 1, 10, 0.2f, 0.8f, new[] { "Place_Town" }, new[] { "MonsterRat" }, e => e.haveInn = true),
         };
-        places[5].showOnMap = false;
+        places[0].showOnMap = places[5].showOnMap = false;
         places[6].showOnlyAfterVisit = true;
         Dungeon cave = (Dungeon)places[4];
         cave.dungeonMap = "dungeon_cave";

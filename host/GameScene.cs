@@ -53,7 +53,7 @@ public static class GameScene
         HUD hud = Build.Add<HUD>("Panel-HUD", Game.uiRoot);
         for (int i = 0; i < Chairs; i++)
         {
-            GameObject player = Build.Object("Player" + i, hud.transform, false);
+            GameObject player = Build.Object("Player" + i, hud.transform);   // active, as HUD.Start finds its label; FixedUpdate hides it
             Build.Add<UISprite>("Background", player.transform);
             Build.Label(player.transform, "Level");
             foreach (string name in new[] { "Slider-Health", "Slider-Mana" }) Build.Add<UISlider>(name, player.transform);
@@ -62,7 +62,7 @@ public static class GameScene
             hud.playersHUD.Add(player);
             hud.experiencePlayersHUD.Add(Build.Add<UISlider>("Experience" + i, hud.transform).gameObject);
         }
-        for (int i = 0; i < MonsterSlots; i++)
+        for (int i = 0; i <= MonsterSlots; i++)   // the last one: the boss's bar
         {
             GameObject monster = Build.Object("Monster" + i, hud.transform, false);
             foreach (string name in new[] { "Slider-Health", "Slider-HealthCurrent" }) Build.Add<UISlider>(name, monster.transform);

@@ -6,6 +6,7 @@ public static class Program
     public static void Main()
     {
         Game.Boot();
+        UnityEngine.Engine.Run(8);
         var commands = new Commands(Console.Out);
         Console.WriteLine("Knights of Pen and Paper +1: type commands (click PATH, drag PATH PATH, slide PATH VALUE, key KEYCODE, wait SECONDS, screen, quit).");
         string line;
