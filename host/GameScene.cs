@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static class GameScene
 {
-    const int Chairs = 5, MonsterSlots = 7, MiningSpots = 3;
+    const int Chairs = 5, MonsterSlots = 7, MiningSpots = 6;   // Mining.UpdateSpots fills only when 4 or more are empty
 
     public static void Create()
     {
@@ -19,8 +19,7 @@ public static class GameScene
         Build.Add<MetricsManager>("MetricsManager");
         Build.Add<DLCManager>("DLCManager");
         Score score = Build.Add<Score>("Score");
-        score.identifier = new List<string> { "knightspp.leaderboard.gold", "knightspp.leaderboard.level", "knightspp.leaderboard.quests",
-            "knightspp.leaderboard.monsters", "knightspp.leaderboard.days", "knightspp.leaderboard.campaigns" };
+        score.identifier = new List<string> { "knightspp.leaderboard.level", "knightspp.leaderboard.monsters", "knightspp.leaderboard.campaign1" };
         MediaLibrary media = Build.Add<MediaLibrary>("MediaLibrary");
         media.musicVolume = media.soundVolume = 1;
 
@@ -28,6 +27,7 @@ public static class GameScene
         GameManager game = Build.Add<GameManager>("GameManager");
         for (int i = 0; i < Chairs; i++)
             game.chairs.Add(Build.Button(scene, "Chair" + i, "MasterManager", "Chair", i).gameObject);
+        Build.Button(scene, "Master", "MasterManager", "ToggleMenu");   // tapping the master opens his menu
         for (int i = 0; i < MonsterSlots; i++)
         {
             GUIButton slot = Build.Button(scene, "MonsterSlot" + i, "BattleManager", "MonsterTap", i);
@@ -46,7 +46,11 @@ public static class GameScene
         for (int i = 0; i < MiningSpots; i++)
         {
             GUIButton spot = Build.Button(mining.transform, "MiningSpot" + i, "Mining", "Mine", i);
-            spot.gameObject.AddComponent<UISpriteAnimation>().enabled = false;
+            spot.gameObject.AddComponent<UISprite>();
+            spot.gameObject.AddComponent<TweenColor>().enabled = false;
+            UISpriteAnimation sparkle = spot.gameObject.AddComponent<UISpriteAnimation>();
+            sparkle.namePrefix = "mining";
+            sparkle.enabled = false;
             mining.miningSpots.Add(spot.gameObject);
         }
 
@@ -65,6 +69,7 @@ public static class GameScene
         for (int i = 0; i <= MonsterSlots; i++)   // the last one: the boss's bar
         {
             GameObject monster = Build.Object("Monster" + i, hud.transform, false);
+            Build.Add<UISlicedSprite>("Background", monster.transform).spriteName = "button";   // HUD marks elites and the acting monster on it
             foreach (string name in new[] { "Slider-Health", "Slider-HealthCurrent" }) Build.Add<UISlider>(name, monster.transform);
             hud.monstersHUD.Add(monster);
         }

@@ -54,7 +54,7 @@ public class AlertWindow : MonoBehaviour
     {
         Close();
         if (target != null && !string.IsNullOrEmpty(noMethod))
-            target.SendMessage(noMethod);
+            target.SendMessage(noMethod, SendMessageOptions.DontRequireReceiver);   //The tavern names a "Cancel" it does not have
     }
 
     public void Close()

@@ -130,18 +130,19 @@ public class GameManager : MonoBehaviour
 		}
 	}
 
+	// Loads the goodies, the quests ever completed and the gold before any Start (DLCManager's gives goodies and gold)
 	void Awake()
 	{
 		instance = this;
-	}
-
-	// Loads the goodies and the quests ever completed, and shows the title menu in the room
-	void Start()
-	{
 		SaveManager.Instance.LoadGoodies();
 		SaveManager.Instance.LoadAllTimeQuests();
-		UpdateGoodies();
 		gold = Crypt.Instance.getPlayerPrefsInt("gold", "100");
+	}
+
+	// Shows the title menu in the room
+	void Start()
+	{
+		UpdateGoodies();
 
 		currentCampaign = GameLibrary.Instance.campaigns[0];
 		placeGO = GameLibrary.Instance.GetPlace(currentCampaign.initialPlace);
@@ -206,12 +207,12 @@ public class GameManager : MonoBehaviour
 		MediaLibrary.Instance.PlayMusicFromPlace(true);
 	}
 
-	// Saves the running game and goes back to the title menu; toShop: the shop opens instead, and closing it continues the game
+	// Saves the running game and goes back to the title menu; toShop: the shop opens over it (and closes it), and closing the shop continues the game
 	public void ExitGame(bool toShop = false)
 	{
-		exitFromShop = toShop && !menuScreen;
 		if (!menuScreen)
 		{
+			exitFromShop = toShop;
 			SaveManager.Instance.SaveGame();
 			SaveManager.Instance.SaveQuests();
 			SaveManager.Instance.SaveCharacters();
@@ -222,10 +223,7 @@ public class GameManager : MonoBehaviour
 			menuScreen = true;
 			ScreenHelper.Instance.GetScreen("Panel-Master").SetActiveRecursively(false);
 		}
-		if (!toShop)
-		{
-			ScreenHelper.Instance.GetScreen("Panel-Menu").SetActiveRecursively(true);
-		}
+		ScreenHelper.Instance.GetScreen("Panel-Menu").SetActiveRecursively(true);
 	}
 
 	// The players and the quest object go; loading a game makes them again
@@ -529,6 +527,7 @@ public class GameManager : MonoBehaviour
 		goldBonusWhenBought = active.Sum(g => g.GoldBonusWhenBought);
 		dmgRange = active.Sum(g => g.DmgRange);
 		partyConfused = active.Exists(g => g.CauseConfusion);
+		SaveManager.Instance.SaveGoodies();      //Kept at once: Activate (shop, DLCManager) and expiry come here
 	}
 
 	// Message: one MediaLibrary.sceneGoodie in Panel-Scene per active goodie, named after its type, at its position

@@ -33,6 +33,7 @@ namespace UnityEngine
         /// <summary>Forgets every object, scene, resource and timer (a fresh player).</summary>
         public static void Reset()
         {
+            foreach (GameObject go in objects) { go.destroyed = true; go.components.ForEach(c => c.destroyed = true); }   // statics still holding one see null
             objects.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); scenes.Clear();
             Resources.registry.Clear();
             pendingLevel = null;
