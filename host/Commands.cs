@@ -32,6 +32,11 @@ public class Commands
             case "click":
                 Send(words, 1, "OnClick", null);
                 break;
+            case "doubleclick":
+                Send(words, 1, "OnClick", null);
+                Engine.Frame();
+                Send(words, 1, "OnClick", null);
+                break;
             case "slide":
                 UISlider slider = Find(words, 1)?.GetComponent<UISlider>();
                 if (slider != null) slider.sliderValue = Number(words, 2);

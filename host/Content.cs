@@ -147,7 +147,7 @@ public static class Content
         cave.rooms[3].isKey = true;
         cave.rooms[6].bossName = "MonsterDragon";
 
-        // Quests: one of every type, a follow-up (Scout then Ambush), the initial and the end quest
+        // Quests: one of every type (Slay twice: a given monster, any of the place), a follow-up (Scout then Ambush), the initial and the end quest
         Quest initial = MakeQuest("Quest_Initial", QuestType.Battle, "Place_Room", "Place_Town", "Place_Town", "", 0, rat, rat);
         initial.isCampaignQuest = true;
         initial.prizeItem = healthPotion;
@@ -174,6 +174,7 @@ public static class Content
             {
                 initial, scout, ambush, collect, end,
                 MakeQuest("Quest_Hunt", QuestType.Slay, "Place_Town", "Place_Fields", "Place_Town", "MonsterWolf", 2),
+                MakeQuest("Quest_Slay", QuestType.Slay, "Place_Town", "Place_Fields", "Place_Town", "", 3),   // any monster of the fields: the one chosen
                 MakeQuest("Quest_Deliver", QuestType.Deliver, "Place_Town", "Place_Fields", "Place_Fields", "Letter"),
                 MakeQuest("Quest_Escort", QuestType.Escort, "Place_Town", "Place_Forest", "Place_Town", "Merchant"),
                 MakeQuest("Quest_Rescue", QuestType.Rescue, "Place_Town", "Place_Fields", "Place_Town", "Farmer"),

@@ -174,7 +174,11 @@ public static partial class Panels
             p.listItemPrefab = skillItem;
             Buttons(p, "Cancel");
         });
-        Make.Panel<PlayerChooseTarget>("Panel-PlayerChooseTarget", p => Buttons(p, "Cancel"));
+        Make.Panel<PlayerChooseTarget>("Panel-PlayerChooseTarget", p =>
+        {
+            Modal(p);   // a chair tapped while choosing only chooses (no resurrection offer, no sheet)
+            Buttons(p, "Cancel");
+        });
     }
 
     static void Modal(Component panel)

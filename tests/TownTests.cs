@@ -33,6 +33,15 @@ public class TownTests
 
     static GameManager Game { get { return GameManager.Instance; } }
 
+    /// <summary>A text as the language files give it (or its MISSING LANG stand-in).</summary>
+    static string T(string key, string sheet = "Interface") { return Language.Get(key, sheet); }
+
+    /// <summary>Whether a chat balloon on the screen says a line of that category.</summary>
+    static bool Says(string screen, ChatCategory category)
+    {
+        return ChatManager.Instance.chatMap[category].Exists(chat => screen.Contains("textLabel: " + chat.Text));
+    }
+
     static Goodie Goodie(string name) { return Game.goodies.Find(g => g.name == name); }
 
     static int InStash(string name) { return Game.itemStash.Where(p => p.Key.name == name).Sum(p => p.Value); }
@@ -48,7 +57,7 @@ public class TownTests
         string screen = play.Screen();
         Assert.Contains("bsLevelLabel: Lv. 1", screen);
         Assert.Contains("50%", screen);
-        Assert.Contains("Item_Name_Sword_Iron", screen);
+        Assert.Contains(T("Item_Name_Sword_Iron", "Items"), screen);
         Assert.Contains("&[000000]150", screen);
 
         play.Do("click Panel-Blacksmith/Button-Craft");
@@ -61,16 +70,16 @@ public class TownTests
         Assert.Equal(850, Game.gold);
         Assert.Equal(50, Game.blacksmith.experienceTarget);
         screen = play.Screen();
-        Assert.Contains("Blacksmith_ItemDelivered", screen);
-        Assert.Contains("itemName: MISSING LANG:Blacksmith_Locked", screen);   // Sword_Steel needs a level 2 blacksmith
+        Assert.Contains(T("Blacksmith_ItemDelivered"), screen);
+        Assert.Contains("itemName: " + T("Blacksmith_Locked"), screen);   // Sword_Steel needs a level 2 blacksmith
         Assert.True(ScreenHelper.Instance.GetScreen("Panel-Blacksmith").GetComponent<BlacksmithScreen>().bsExperienceBar.sliderValue > 0);
         Answer(play, "Ok");
 
         play.Do("click Panel-Blacksmith/Button-Armor", "click Panel-Blacksmith/Button-NextPlayer");
         screen = play.Screen();
-        Assert.Contains("Item_Name_Robe_Silk", screen);
+        Assert.Contains(T("Item_Name_Robe_Silk", "Items"), screen);
         play.Do("click Panel-Blacksmith/Button-PreviousPlayer");
-        Assert.Contains("Item_Name_Armor_Leather", play.Screen());
+        Assert.Contains(T("Item_Name_Armor_Leather", "Items"), play.Screen());
         play.Do("click Panel-Blacksmith/Button-Close");
         Assert.DoesNotContain("Panel-Blacksmith", play.Screen());
         Assert.Empty(play.Errors);
@@ -85,7 +94,7 @@ public class TownTests
         Game.players[0].weaponIndex = 1;
         Game.extraLucky = 20;
         play.Do("click Panel-Master/Button-Blacksmith");
-        Assert.Contains("Button-Craft: MISSING LANG:Blacksmith_CraftFor [F0D209]&[000000]270", play.Screen());   // 2 x 150 x 0.9
+        Assert.Contains("Button-Craft: " + T("Blacksmith_CraftFor") + " [F0D209]&[000000]270", play.Screen());   // 2 x 150 x 0.9
         play.Do("click Panel-Blacksmith/Button-NextPlayer");
         Assert.Contains("&[000000]105", play.Screen());   // 150 x 0.7
 
@@ -103,7 +112,7 @@ public class TownTests
         play.Do("click Panel-Master/Button-Blacksmith", "click Panel-Blacksmith/Button-Craft");
         Answer(play, "Yes");
         play.Do("wait 4");
-        Assert.Contains("Blacksmith_Failed_Title", play.Screen());
+        Assert.Contains(T("Blacksmith_Failed_Title"), play.Screen());
         Assert.Equal(0, Game.players[0].weaponIndex);
         Assert.Equal(850, Game.gold);
 
@@ -126,8 +135,8 @@ public class TownTests
     {
         using var play = Town();
         play.Do("click Panel-Master/Button-Blacksmith", "click Panel-Blacksmith/Button-Improve");
-        Assert.Contains("Blacksmith_ImproveFailed", play.Screen());
-        Answer(play, "Ok");
+        Assert.Contains(T("Blacksmith_Improve_Title"), play.Screen());
+        Answer(play, "Ok");   // an alert: nothing to improve
 
         for (int i = 0; i < 9; i++)
             Game.AddItemToStash(GameLibrary.Instance.GetItem("Grindstone"));
@@ -142,7 +151,7 @@ public class TownTests
         string screen = play.Screen();
         Assert.Contains("bsLevelLabel: Lv. 2", screen);
         Assert.Contains("53%", screen);
-        Assert.Contains("Item_Name_Sword_Steel", screen);   // unlocked
+        Assert.Contains(T("Item_Name_Sword_Steel", "Items"), screen);   // unlocked
     }
 
     [Fact]
@@ -151,7 +160,7 @@ public class TownTests
         using var play = Town();
         Game.players[0].weaponIndex = 2;
         play.Do("click Panel-Master/Button-Blacksmith");
-        Assert.Contains("itemName: MISSING LANG:Blacksmith_MaxLevel", play.Screen());
+        Assert.Contains("itemName: " + T("Blacksmith_MaxLevel"), play.Screen());
         play.Do("click Panel-Blacksmith/Button-Craft");
         Assert.DoesNotContain("Alert-", play.Screen());
 
@@ -172,19 +181,19 @@ public class TownTests
         using var play = Town();
         play.Do("click Panel-Master/Button-Enchanter", "wait 1");
         string screen = play.Screen();
-        Assert.Contains("Item_Name_HealthPotion", screen);
-        Assert.DoesNotContain("Grindstone", screen);   // hidden on the store
-        Assert.DoesNotContain("Item_Name_Ring", screen);
+        Assert.Contains(T("Item_Name_HealthPotion", "Items"), screen);
+        Assert.DoesNotContain(T("Item_Name_Grindstone", "Items"), screen);   // hidden on the store
+        Assert.DoesNotContain(T("Item_Name_Ring", "Items"), screen);
 
         play.Do("click Panel-Enchanter/subwindow/Button-Tab-1", "wait 1");
         screen = play.Screen();
         Assert.Contains("itemLevel: Lv.1", screen);
         Assert.Contains("itemLevel: [DD2222]Lv.2", screen);   // above the party's level
-        Assert.DoesNotContain("RatTail", screen);
+        Assert.DoesNotContain(T("Item_Name_RatTail", "Items"), screen);
 
         play.Do("click Panel-Enchanter/subwindow/Button-Tab-0", "wait 1",
             "click Panel-Enchanter/subwindow/listPanel/nest/EnchanterListItem(Clone)#0");
-        Assert.Contains("Enchanter_BuyItem", play.Screen());
+        Assert.Contains("Label-Title: Buy item", play.Screen());
         Answer(play, "Yes");
         Assert.Equal(990, Game.gold);
         Assert.Equal(1, InStash("HealthPotion"));
@@ -192,7 +201,7 @@ public class TownTests
         play.Do("click Panel-Enchanter/subwindow/Button-Close");
         screen = play.Screen();
         Assert.DoesNotContain("Panel-Enchanter", screen);
-        Assert.Contains("Use your new items wisely.", screen);
+        Assert.True(Says(screen, ChatCategory.ExitEnchanterAfterBuying));
         Assert.Empty(play.Errors);
     }
 
@@ -204,14 +213,14 @@ public class TownTests
         for (int level = 1; level <= 20; level++)
             Game.itemStash.Add(amulet.NewItem(level, null, null), 1);
         play.Do("click Panel-Master/Button-Enchanter", "wait 1", "click Panel-Enchanter/subwindow/listPanel/nest/EnchanterListItem(Clone)#0");
-        Assert.Contains("Stash_Full", play.Screen());
+        Assert.Contains(T("Stash_Full"), play.Screen());
         Answer(play, "Ok");
         Assert.Equal(1000, Game.gold);
 
         Game.itemStash.Clear();
         Game.gold = 5;
         play.Do("click Panel-Enchanter/subwindow/listPanel/nest/EnchanterListItem(Clone)#0");
-        Assert.Contains("Enchanter_OutOfGold", play.Screen());
+        Assert.Contains(T("Enchanter_OutOfGold"), play.Screen());
         Answer(play, "Close");
         Assert.Empty(Game.itemStash);
 
@@ -239,15 +248,15 @@ public class TownTests
         using var play = Town();
         play.Do("click Panel-StatusBar/Button-Shop", "wait 1");
         string screen = play.Screen();
-        Assert.Contains("Goodies_Type_Master", screen);
+        Assert.Contains(T("Goodies_Type_Master", "Items"), screen);
         Assert.DoesNotContain("Panel-Menu", screen);
         Assert.Empty(Game.players);   // the game is saved and left meanwhile
 
         play.Do("click Panel-Shop/Button-NextCategory", "click Panel-Shop/Button-PreviousCategory", "click Panel-Shop/Button-NextCategory");
-        Assert.Contains("Goodies_Type_Table", play.Screen());
+        Assert.Contains(T("Goodies_Type_Table", "Items"), play.Screen());
         play.Do("click Panel-Shop/Button-Goodie-1");
         screen = play.Screen();
-        Assert.Contains("Item_Name_Table_Big", screen);
+        Assert.Contains(T("Item_Name_Table_Big", "Items"), screen);
         Assert.Contains("&[000000]200", screen);
         Transform preview = ScreenHelper.Instance.GetScreen("Panel-Scene").transform.Find("SceneGoodieShine(Clone)");
         Assert.Equal("Table_Big", preview.Find("Panel-Sprite/Sprite").GetComponent<UISprite>().spriteName);
@@ -278,10 +287,10 @@ public class TownTests
         Assert.True(Goodie("Master_Yoga").isActive);
         Assert.False(Goodie("Master_ComicsGuy").isActive);
         Assert.Equal(0.05f, Game.extraXP, 3);
-        Assert.Contains("Breathe in, roll the dice, breathe out.", play.Screen());   // the new master speaks
+        Assert.True(Says(play.Screen(), ChatCategory.Master_Yoga));   // the new master speaks
 
         play.Do("wait 3", "click Panel-Shop/Button-Goodie-0");
-        Assert.Contains("Shop_Reactivate", play.Screen());
+        Assert.Contains(T("Shop_Reactivate"), play.Screen());
         play.Do("click Panel-Shop/Button-Buy");
         Assert.True(Goodie("Master_ComicsGuy").isActive);
         Assert.False(Goodie("Master_Yoga").isActive);
@@ -290,7 +299,7 @@ public class TownTests
 
         // Drinks are not exclusive: both stay, and both give
         play.Do("click Panel-Shop/Button-PreviousCategory", "click Panel-Shop/Button-PreviousCategory");
-        Assert.Contains("Goodies_Type_Drinks", play.Screen());
+        Assert.Contains(T("Goodies_Type_Drinks", "Items"), play.Screen());
         play.Do("click Panel-Shop/Button-Goodie-0", "click Panel-Shop/Button-Buy", "click Panel-Shop/Button-Goodie-1", "click Panel-Shop/Button-Buy");
         Assert.True(Goodie("Drinks_Soda").isActive && Goodie("Drinks_Beer").isActive);
         Assert.Equal(0.2f, Game.extraGold, 3);
@@ -306,9 +315,9 @@ public class TownTests
     {
         using var play = new Play();
         play.Do("click Panel-Menu/Button-Shop", "wait 1", "click Panel-Shop/Button-PreviousCategory");
-        Assert.Contains("Goodies_Type_Snacks", play.Screen());
+        Assert.Contains(T("Goodies_Type_Snacks", "Items"), play.Screen());
         play.Do("click Panel-Shop/Button-Goodie-0");
-        Assert.Contains("Shop_Duration", play.Screen());
+        Assert.Contains(T("Shop_Duration").Replace("[X]", "30"), play.Screen());
         play.Do("click Panel-Shop/Button-Buy");
         Goodie pizza = Goodie("Snacks_Pizza");
         Assert.True(pizza.isActive);
@@ -329,7 +338,7 @@ public class TownTests
         Assert.Equal(60, Game.gold);
 
         play.Do("click Panel-Shop/Button-NextCategory", "click Panel-Shop/Button-Goodie-1", "click Panel-Shop/Button-Buy");
-        Assert.Contains("Shop_OutOfGold", play.Screen());   // Master_Yoga: 100
+        Assert.Contains(T("Shop_OutOfGold"), play.Screen());   // Master_Yoga: 100
         Assert.False(Goodie("Master_Yoga").isActive);
         Answer(play, "Close");
     }
@@ -340,21 +349,22 @@ public class TownTests
     public void TavernSendsAPlayerAwayAndBringsThemBack()
     {
         using var play = Town(3);
+        Character grandma = Game.players[2], nerd = Game.players[0];
         play.Do("click Panel-Master/Button-Inn", "click Panel-Rest/Button-Tavern", "click Panel-Tavern/Button-Remove-2");
-        Assert.Contains("playerDescription: MISSING LANG:Player-Grandma, MISSING LANG:Warrior, Lvl 1", play.Screen());
+        Assert.Contains("playerDescription: " + grandma.charName + ", " + grandma.characterClass.className + ", Lvl 1", play.Screen());
         Assert.Equal(2, Game.players.Count);
         Assert.Equal(5, Game.tavernPlayers[0].position);
 
         play.Do("click Panel-Tavern/Button-Remove-0", "click Panel-Tavern/slotNest/TavernSlot(Clone)#1", "click Panel-Tavern/slotNest/TavernSlot(Clone)#0");
-        Assert.Contains("Player-Nerd", play.Screen());
+        Assert.Contains("playerDescription: " + nerd.charName, play.Screen());
         play.Do("click Panel-Tavern/selectedWindow/Button-AddToGroup");
-        Assert.Equal(0, Game.players.Keys.Single(k => Game.players[k].name == "Player-Nerd"));
-        Assert.Equal("Player-Grandma", Game.tavernPlayers.Single().name);
+        Assert.Same(nerd, Game.players[0]);
+        Assert.Same(grandma, Game.tavernPlayers.Single());
 
         play.Do("click Panel-Tavern/Button-Close");
         string screen = play.Screen();
         Assert.DoesNotContain("Panel-Tavern", screen);
-        Assert.Contains("The players changed their seats.", screen);
+        Assert.True(Says(screen, ChatCategory.TableChangedPosition));
         Assert.Empty(play.Errors);
     }
 
@@ -365,7 +375,7 @@ public class TownTests
         play.Do("click Panel-Master/Button-Inn", "click Panel-Rest/Button-Tavern", "click Panel-Tavern/Button-Remove-4");
         Game.CreateNewPlayer(GameLibrary.Instance.playersTypes[0], GameLibrary.Instance.playersClass[1], 4);
         play.Do("click Panel-Tavern/selectedWindow/Button-AddToGroup");
-        Assert.Contains("Tavern_Max", play.Screen());
+        Assert.Contains(T("Tavern_Max"), play.Screen());
         Answer(play, "Ok");
         Assert.Single(Game.tavernPlayers);
 
@@ -375,12 +385,12 @@ public class TownTests
         play.Do("click Panel-Tavern/selectedWindow/Button-DeletePlayer");
         Answer(play, "Yes");
         Assert.Empty(Game.tavernPlayers);
-        Assert.Contains("One player fewer at the table.", play.Screen());
+        Assert.True(Says(play.Screen(), ChatCategory.DeletePlayer));
 
         foreach (int chair in new[] { 4, 3, 2, 1 })
             play.Do("click Panel-Tavern/Button-Remove-" + chair);
         play.Do("click Panel-Tavern/Button-Close");
-        Assert.Contains("Tavern_Min", play.Screen());   // one at the table
+        Assert.Contains(T("Tavern_Min"), play.Screen());   // one at the table
         Answer(play, "Ok");
         for (int i = 0; i < 3; i++)
         {
@@ -388,7 +398,7 @@ public class TownTests
             Answer(play, "Yes");
         }
         play.Do("click Panel-Tavern/selectedWindow/Button-DeletePlayer");
-        Assert.Contains("Tavern_Min", play.Screen());   // two players left in all
+        Assert.Contains(T("Tavern_Min"), play.Screen());   // two players left in all
         Answer(play, "Ok");
         Assert.Equal(2, Game.allPlayers.Count);
     }
@@ -413,11 +423,11 @@ public class TownTests
         Game.gold = 10;
         play.Do("click Panel-Tavern/selectedWindow/Button-ResetSkills");
         Answer(play, "Yes");
-        Assert.Contains("ResetPlayer_NotEnoughGold", play.Screen());
+        Assert.Contains(T("ResetPlayer_NotEnoughGold"), play.Screen());
         Answer(play, "Close");
 
         play.Do("click Panel-Tavern/selectedWindow/Button-OpenSheet");
-        Assert.Contains("nameLabel: MISSING LANG:Player-Gra", play.Screen());
+        Assert.Contains("Panel-PlayerOptions", play.Screen());
         Assert.Same(grandma, PlayerOptions.Instance.playerSelectedGO);
         Assert.Empty(play.Errors);   // "no" sends the tavern a Cancel it does not have
     }
@@ -431,9 +441,9 @@ public class TownTests
         Character cleric = Game.players[1];
         cleric.skills[2].level = 2;
         play.Do("click Panel-Master/Button-ResetPlayers", "click Panel-ResetPlayers/Button-ResetSkills");
-        Assert.Contains("ResetPlayer_Skills [F0D209]&[000000]150.", play.Screen());
+        Assert.Contains(T("ResetPlayer_Skills") + " [F0D209]&[000000]150.", play.Screen());
         play.Do("click Panel-Scene/Chair1");
-        Assert.Contains("Player-Hipster, MISSING LANG:Cleric", play.Screen());
+        Assert.Contains(cleric.charName + ", " + cleric.characterClass.className, play.Screen());
         Answer(play, "Yes");
         Assert.Equal(850, Game.gold);
         Assert.Equal(2, cleric.skillPoints);
@@ -441,7 +451,7 @@ public class TownTests
         Assert.DoesNotContain("Panel-ResetPlayers", play.Screen());
 
         play.Do("key M", "click Panel-Master/Button-ResetPlayers", "click Panel-ResetPlayers/Button-RemovePlayer", "click Panel-Scene/Chair2");
-        Assert.Contains("ResetPlayer_ConfirmRemoving", play.Screen());
+        Assert.Contains(T("ResetPlayer_ConfirmRemoving"), play.Screen());
         Answer(play, "Yes");
         Assert.Equal(new[] { 0, 1 }, Game.players.Keys.OrderBy(k => k));
         Assert.Empty(play.Errors);
@@ -452,15 +462,15 @@ public class TownTests
     {
         using var play = Town();
         play.Do("click Panel-Master/Button-ResetPlayers", "click Panel-ResetPlayers/Button-RemovePlayer");
-        Assert.Contains("ResetPlayer_ErrorRemoving", play.Screen());
+        Assert.Contains(T("ResetPlayer_ErrorRemoving"), play.Screen());
         Answer(play, "Ok");
 
         Game.gold = 100;
         play.Do("click Panel-ResetPlayers/Button-ResetSkills", "click Panel-ResetPlayers/Button-Cancel");
-        Assert.Contains("ResetPlayer_Intro", play.Screen());
+        Assert.Contains(T("ResetPlayer_Intro"), play.Screen());
         play.Do("click Panel-ResetPlayers/Button-ResetSkills", "click Panel-Scene/Chair0");
         Answer(play, "Yes");
-        Assert.Contains("ResetPlayer_NotEnoughGold", play.Screen());
+        Assert.Contains(T("ResetPlayer_NotEnoughGold"), play.Screen());
         Assert.Equal(100, Game.gold);
         Answer(play, "Close");
         Assert.Equal(2, Game.players.Count);
