@@ -25,7 +25,8 @@ public static class Game
 
     public static void Quit()
     {
-        foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>()) mb.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
+        foreach (Transform t in Object.FindObjectsOfType<Transform>()) t.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
+        Engine.UnloadScene();
         PlayerPrefs.Save();
     }
 
@@ -85,7 +86,7 @@ public static class Game
         return t.GetComponents<MonoBehaviour>().Any(c => c.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
     }
 
-    /// <summary>Every active panel with its labels' texts and its buttons' paths, then the scene's buttons.</summary>
+    /// <summary>Every active panel with its labels' texts, its buttons' and sliders' paths, then the scene's buttons.</summary>
     public static string Describe()
     {
         var text = new StringBuilder();
@@ -95,7 +96,8 @@ public static class Game
             foreach (Transform panel in panels)
             {
                 string[] labels = panel.GetComponentsInChildren<UILabel>().Where(l => l.enabled && !string.IsNullOrEmpty(l.text)).Select(l => "  " + l.name + ": " + l.text.Replace("\n", " / ")).ToArray();
-                string[] buttons = panel.GetComponentsInChildren<Transform>().Where(Clickable).Select(b => "  [" + PathOf(b) + "]").ToArray();
+                string[] buttons = panel.GetComponentsInChildren<Transform>().Where(Clickable).Select(b => "  [" + PathOf(b) + "]")
+                    .Concat(panel.GetComponentsInChildren<UISlider>().Select(s => "  [" + PathOf(s.transform) + "] = " + s.sliderValue.ToString("0.00"))).ToArray();
                 if (labels.Length == 0 && buttons.Length == 0) continue;
                 text.AppendLine(panel.name);
                 foreach (string line in labels.Concat(buttons)) text.AppendLine(line);

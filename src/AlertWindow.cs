@@ -25,9 +25,9 @@ public class AlertWindow : MonoBehaviour
 
     void Awake()
     {
-        ++alertCount;
-
-        // A unique name, so that the buttons can target this alert
+        // A unique name, so that the buttons can target this alert; numbered from 1 again once none is open
+        if (alertCount++ == 0)
+            serial = 0;
         name = "Alert-" + (++serial);
         Wire(yesButton, "Yes");
         Wire(noButton, "No");

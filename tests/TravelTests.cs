@@ -35,12 +35,12 @@ public class TravelTests
         play.Do("click " + Nest + placeName + "/icon");
     }
 
-    // Travels there on the open map and waits until the arrival chat is over (4.5 seconds a leg)
-    static void Trip(Play play, string placeName, int legs = 1)
+    // Travels to a neighbour on the open map and waits until the arrival chat is over (a leg takes 4.5 seconds)
+    static void Trip(Play play, string placeName)
     {
         Select(play, placeName);
         Select(play, placeName);
-        play.Do("wait " + (5 * legs + 5));
+        play.Do("wait 10");
     }
 
     // A quest taken as the quest screen does; its opening chat clicked through
@@ -66,6 +66,11 @@ public class TravelTests
     static int LitPaths()
     {
         return Object.FindObjectsOfType<DotPath>().Count(p => p.GetComponent<UISprite>().color == new Color(1f, 1f, 1f, 1f));
+    }
+
+    static string RestDescription()
+    {
+        return ScreenHelper.Instance.GetScreen("Panel-Rest").GetComponent<RestScreen>().description.text;
     }
 
     static Place Place(string name)
@@ -254,7 +259,7 @@ public class TravelTests
         dead.isDead = true;
         dead.hpTarget = dead.hp = 0;
         Master(play, "Camp");
-        Assert.Contains("title: MISSING LANG:Rest_Camp_Title", play.Screen());
+        Assert.Contains("title: " + Language.Get("Rest_Camp_Title", "Interface"), play.Screen());
         play.Do("click Panel-Rest/Button-Rest", "wait 2");
         Assert.Equal(3 + Mathf.RoundToInt(hurt.maxHP * 0.5f), hurt.hpTarget);
         Assert.Equal(Mathf.RoundToInt(hurt.maxMP * 0.5f), hurt.mpTarget);
@@ -273,7 +278,7 @@ public class TravelTests
         Character hurt = game.players[0];
         hurt.hpTarget = hurt.hp = 3;
         Master(play, "Inn");
-        Assert.Contains("&[000000]2", play.Screen());   // level 1 town, two players
+        Assert.EndsWith("&[000000]2", RestDescription());   // level 1 town, two players
         play.Do("click Panel-Rest/Button-Rest", "wait 2");
         Assert.Equal(hurt.maxHP, hurt.hpTarget);
         Assert.Equal(98, game.gold);
@@ -289,7 +294,7 @@ public class TravelTests
         Character hurt = game.players[0];
         hurt.hpTarget = hurt.hp = 3;
         Master(play, "Inn");
-        Assert.Contains("&[000000]8", play.Screen());
+        Assert.EndsWith("&[000000]8", RestDescription());
         play.Do("click Panel-Rest/Button-Rest");
         Assert.Contains("[" + OpenAlert() + "/Button-GetGold]", play.Screen());
         Assert.Equal(3, hurt.hpTarget);

@@ -45,13 +45,19 @@ namespace UnityEngine
         {
             int index = level is int i ? i : scenes.FindIndex(s => s.Key == (string)level);
             if (index < 0 || index >= scenes.Count) { Debug.LogError("Level '" + level + "' couldn't be loaded"); return; }
-            foreach (GameObject go in objects.Where(o => !o.isPrefab && o.transform.parent == null).ToList()) DestroyNow(go);
-            coroutines.Clear(); invokes.Clear(); destroys.Clear();
+            UnloadScene();
             loading = true;
             try { scenes[index].Value(); }
             finally { loading = false; }
             Time.levelLoadTime = Time.time;
             foreach (GameObject go in objects.Where(o => o.transform.parent == null).ToList()) Refresh(go);
+        }
+
+        /// <summary>Destroys the running scene's objects (OnDisable, OnDestroy), as a level change or quitting does.</summary>
+        public static void UnloadScene()
+        {
+            foreach (GameObject go in objects.Where(o => !o.isPrefab && o.transform.parent == null).ToList()) DestroyNow(go);
+            coroutines.Clear(); invokes.Clear(); destroys.Clear();
         }
 
         internal static void RequestLevel(object level) { pendingLevel = level; }
