@@ -33,6 +33,7 @@ public static class GameScene
             GUIButton slot = Build.Button(scene, "MonsterSlot" + i, "BattleManager", "MonsterTap", i);
             slot.gameObject.AddComponent<UISprite>().enabled = false;
             slot.transform.localPosition = new Vector3(-288 + 96 * i, 200, 0);
+            slot.gameObject.SetActive(false);   // BattleManager.AddMonster shows a slot when a monster takes it
             game.monsterSlots.Add(slot.gameObject);
         }
 

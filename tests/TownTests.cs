@@ -5,12 +5,15 @@ using UnityEngine;
 using Xunit;
 
 // The town's services through the host: the blacksmith, the enchanter, the room shop, the tavern and the strange guy.
-public class TownTests
+public class TownTests : IDisposable
 {
+    // Alerts left open would hold battles and quests in the tests that follow
+    public TownTests() { AlertWindow.alertCount = 0; }
+    public void Dispose() { AlertWindow.alertCount = 0; }
+
     /// <summary>A new game in the town: a warrior (chair 0) and a cleric (chair 1), more players up to chair 4, 1000 gold, the master's menu open.</summary>
     static Play Town(int players = 2)
     {
-        AlertWindow.alertCount = 0;
         var play = new Play();
         play.Do("click Panel-Menu/Button-NewGame", "click Panel-NewGame/Button-Slot-0", "wait 1");
         GameManager game = GameManager.Instance;

@@ -32,13 +32,11 @@ namespace UnityEngine
         }
         public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }
         public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
-        public static float value { get { return (float)generator.NextDouble(); } }
     }
 
     public static class Debug
     {
         public static void Log(object message) { }
-        public static void LogWarning(object message) { }
         public static void LogError(object message) { Console.Error.WriteLine(message); }
         public static void LogException(Exception e)
         {
@@ -92,8 +90,8 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer }
-    public enum SystemLanguage { English, Portuguese, Spanish, French, German, Italian, Unknown }
+    public enum RuntimePlatform { LinuxPlayer, IPhonePlayer, Android }
+    public enum SystemLanguage { English }
 
     public static class Application
     {
@@ -124,35 +122,31 @@ namespace UnityEngine
         public static void UnloadUnusedAssets() { }
     }
 
-    public enum KeyCode { None, Escape, Menu, M, Return, Space }
+    public enum KeyCode { None, Escape, Menu, M }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum FilterMode { Point, Bilinear, Trilinear }
 
     public struct Touch
     {
-        public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
     }
 
-    /// <summary>Fed by the host: keys pressed for the next frame, the mouse and touches.</summary>
+    /// <summary>Fed by the host: the keys pressed for the next frame. No mouse buttons or touches come.</summary>
     public static class Input
     {
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        static readonly HashSet<int> buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
-        public static readonly List<Touch> touches = new List<Touch>();
         public static Vector3 mousePosition;
 
         public static void PressKey(KeyCode key) { keysDown.Add(key); }
-        public static void PressButton(int button, bool down) { (down ? buttonsDown : buttonsUp).Add(button); }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
-        public static bool GetMouseButtonUp(int button) { return buttonsUp.Contains(button); }
-        public static int touchCount { get { return touches.Count; } }
-        public static Touch GetTouch(int index) { return touches[index]; }
+        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonUp(int button) { return false; }
+        public static int touchCount { get { return 0; } }
+        public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index"); }
 
-        internal static void EndFrame() { keysDown.Clear(); buttonsDown.Clear(); buttonsUp.Clear(); touches.Clear(); }
+        internal static void EndFrame() { keysDown.Clear(); }
     }
 
     public static class Screen

@@ -41,11 +41,9 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public int childCount { get { return children.Count; } }
-        public Transform root { get { return parent == null ? this : parent.root; } }
 
         public void Translate(Vector3 translation) { localPosition += translation; }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public Transform GetChild(int index) { return children[index]; }
         public Transform FindChild(string path) { return Find(path); }
         public Transform Find(string path)
         {
