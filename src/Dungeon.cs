@@ -132,8 +132,15 @@ public class Dungeon : Place
 		}
 	}
 	
-	// Back to the neighbouring place, the dungeon as it was at the start
+	// Back to the neighbouring place (leaving resets the dungeon)
 	public void Exit()
+	{
+		GameManager.Instance.place = nearbyPlaces[0];
+		SaveManager.Instance.SaveGameStats();
+	}
+	
+	// The dungeon as it was at the start: the party left it (Exit, a loaded or new game, game over); saves keep no progress
+	public void ResetRooms()
 	{
 		if (initialRoomTypes != null)
 		{
@@ -142,7 +149,5 @@ public class Dungeon : Place
 		}
 		roomIndex = 0;
 		foundKey = false;
-		GameManager.Instance.place = nearbyPlaces[0];
-		SaveManager.Instance.SaveGameStats();
 	}
 }

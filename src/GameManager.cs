@@ -98,6 +98,8 @@ public class GameManager : MonoBehaviour
 		}
 		set
 		{
+			if (placeGO != null && placeGO.name != value && placeGO.GetComponent<Dungeon>() != null)
+				placeGO.GetComponent<Dungeon>().ResetRooms();   //Dungeon progress lasts while the party is inside
 			placeGO = GameLibrary.Instance.GetPlace(value);
 			currentPlace = placeGO.name;
 			AddPlaceVisited(currentPlace);
