@@ -7,7 +7,6 @@ public class QuestTests
     // A new game in slot 0 with two players at the table; the initial quest still to do
     static Play NewGame()
     {
-        AlertWindow.alertCount = 0;   // a static: alerts left open by an earlier game are gone
         var play = new Play();
         play.Do("click Panel-Menu/Button-NewGame", "click Panel-NewGame/Button-Slot-0", "wait 1");
         foreach (int chair in new[] { 0, 1 })
@@ -118,8 +117,9 @@ public class QuestTests
         Settle(play);
     }
 
+    static int battles;   // fought during the last Settle
+
     // Plays on (alerts answered, battles fought and counted, their victory closed) until nothing happens for three seconds
-    static int battles;
     static void Settle(Play play)
     {
         battles = 0;
