@@ -7,22 +7,6 @@ using Xunit;
 
 public class BattleTests
 {
-    /// <summary>A new game in slot 0, past the first quest, at that place, with a Warrior (chair 0) and a Cleric (chair 1).</summary>
-    static Play Party(string place = "Place_Fields")
-    {
-        AlertWindow.alertCount = 0;
-        var play = new Play();
-        play.Do("click Panel-Menu/Button-NewGame", "click Panel-NewGame/Button-Slot-0", "wait 1");
-        Crypt.Instance.deleteKey("0InitialQuestNotCompleted");
-        GameManager.Instance.place = place;
-        GameManager.Instance.CreateNewPlayer(GameLibrary.Instance.playersTypes[0], GameLibrary.Instance.playersClass[0], 0);
-        GameManager.Instance.CreateNewPlayer(GameLibrary.Instance.playersTypes[1], GameLibrary.Instance.playersClass[1], 1);
-        play.Do("wait 1");
-        if (Game.Find("Panel-Master") != null)
-            play.Do("key M");   // laid out for an empty table; the tests open it afresh
-        return play;
-    }
-
     /// <summary>Opens the master's menu and the battle screen, adds the place's monsters by their list index, fights.</summary>
     static void StartBattle(Play play, params int[] monsters)
     {
@@ -58,16 +42,11 @@ public class BattleTests
             play.Do("click Panel-Scene/MonsterSlot" + FirstLivingMonster());
     }
 
-    static string OpenAlert()
-    {
-        return Object.FindObjectsOfType<AlertWindow>().Single().name;
-    }
-
     // Job 1
     [Fact]
     public void TheBattleScreenPutsThePlacesMonstersInSlotsAndFights()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             play.Do("key M", "click Panel-Master/Button-Battle");
             string screen = play.Screen();
@@ -93,7 +72,7 @@ public class BattleTests
     [Fact]
     public void AGiantTakesTheRoomOfTwo()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             GameManager.Instance.placeGO.monsters.Add("MonsterDragon");
             play.Do("key M", "click Panel-Master/Button-Battle", "click Panel-Battle/nest/ListItem(Clone)#2");
@@ -110,7 +89,7 @@ public class BattleTests
     [Fact]
     public void TurnsGoByInitiativeAndATappedMonsterIsAttacked()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             StartBattle(play, 1);
             List<Character> order = BattleManager.Instance.initiativeRoll;
@@ -139,7 +118,7 @@ public class BattleTests
     [Fact]
     public void ASkillListsItsCostSpendsManaAndHitsItsTargetAndNeighbours()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             Character cleric = Player(1);
             cleric.skills.ForEach(s => s.level = 1);
@@ -167,7 +146,7 @@ public class BattleTests
     [Fact]
     public void AHealingSkillIsAimedAtALivingPlayerOfTheTable()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             Character warrior = Player(0), cleric = Player(1);
             cleric.skills.ForEach(s => s.level = 1);
@@ -188,7 +167,7 @@ public class BattleTests
     [Fact]
     public void ATimedPotionBecomesABuffAndAScrollRaisesTheChosenDeadPlayer()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             Item strength = GameLibrary.Instance.items.Single(i => i.name == "StrengthPotion");
             Item scroll = GameLibrary.Instance.items.Single(i => i.name == "ResurrectionScroll");
@@ -204,7 +183,8 @@ public class BattleTests
             string screen = play.Screen();
             Assert.Contains(strength.itemName + " (x1)", screen);
             play.Do("click Panel-PlayerUseItem/Window/nest/ListItem(Clone)#0");
-            play.Do("click " + OpenAlert() + "/Button-Yes", "wait 1");
+            play.Answer("Yes");
+            play.Do("wait 1");
             Assert.Equal(attack + 5, acting.attack);
             Assert.Single(acting.buffs);
             Assert.False(GameManager.Instance.itemStash.ContainsKey(strength));
@@ -215,7 +195,7 @@ public class BattleTests
             while (PlayersTurn(play) && !acting.myTurn)
                 play.Do("click Panel-Scene/MonsterSlot" + FirstLivingMonster());
             play.Do("click Panel-PlayerBattle/Button-UseItem", "click Panel-PlayerUseItem/Window/nest/ListItem(Clone)#0");
-            play.Do("click " + OpenAlert() + "/Button-Yes");
+            play.Answer("Yes");
             Assert.Equal("Choose a dead target", ScreenHelper.Instance.GetScreen("Panel-PlayerChooseTarget").GetComponent<PlayerChooseTarget>().label.text);
             play.Do("click Panel-Scene/Chair" + acting.position);   // alive: not a target
             Assert.True(acting.myTurn);
@@ -230,7 +210,7 @@ public class BattleTests
     [Fact]
     public void RunningAwayEndsTheBattleWhenTheDiceAllow()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             StartBattle(play, 1, 1);
             string seen = "";
@@ -252,7 +232,7 @@ public class BattleTests
     [Fact]
     public void VictorySharesTheExperienceAddsTheGoldAndLevelsUp()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             Character warrior = Player(0), cleric = Player(1);
             warrior.experience = warrior.experienceTarget = 90;
@@ -277,7 +257,7 @@ public class BattleTests
     [Fact]
     public void DefeatWithoutGoldEndsInGameOverWhoseContinueRevivesTheParty()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             foreach (Character p in GameManager.Instance.players.Values)
             {
@@ -295,7 +275,8 @@ public class BattleTests
             play.Do("click Panel-Scene/Chair0");
             Assert.Contains("[Panel-GameOver/Button-Continue]", play.Screen());
             play.Do("click Panel-GameOver/Button-Continue");
-            play.Do("click " + OpenAlert() + "/Button-Yes", "wait 2");
+            play.Answer("Yes");
+            play.Do("wait 2");
             Assert.All(GameManager.Instance.players.Values, p =>
             {
                 Assert.False(p.isDead);
@@ -312,14 +293,15 @@ public class BattleTests
     [Fact]
     public void TappingADeadPlayersChairResurrectsForGold()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             Character cleric = Player(1);
             cleric.isDead = true;
             cleric.hp = cleric.hpTarget = 0;
             play.Do("wait 1", "click Panel-Scene/Chair1");
             Assert.Contains("&[000000]10?", play.Screen());   // level 1: 10 gold
-            play.Do("click " + OpenAlert() + "/Button-Yes", "wait 1");
+            play.Answer("Yes");
+            play.Do("wait 1");
             Assert.False(cleric.isDead);
             Assert.Equal(1, cleric.hpTarget);
             Assert.Equal(90, GameManager.Instance.gold);
@@ -332,10 +314,11 @@ public class BattleTests
             GameManager.Instance.gold = 4;
             play.Do("wait 1", "click Panel-Scene/Chair1");
             Assert.Contains("&[000000]5?", play.Screen());   // half price
-            play.Do("click " + OpenAlert() + "/Button-Yes", "wait 1");
+            play.Answer("Yes");
+            play.Do("wait 1");
             Assert.True(cleric.isDead);
             Assert.Equal(4, GameManager.Instance.gold);
-            Assert.Contains("[" + OpenAlert() + "/Button-GetGold]", play.Screen());
+            Assert.Contains("[" + Play.OpenAlert() + "/Button-GetGold]", play.Screen());
             Assert.Equal("", play.Errors);
         }
     }
@@ -344,12 +327,13 @@ public class BattleTests
     [Fact]
     public void AnEliteMetOnTheRoadBringsItsMinions()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             GameLibrary.Instance.GetPlace("Place_Forest").monsters = new List<string> { "MonsterGoblinChief" };
             GameManager.Instance.extraLucky = -30;   // the dice always call for an encounter
             play.Do("key M", "click Panel-Master/Button-Map", "click Panel-Map/Panel-MapScroll/Scrollable/Nest/Forest/icon", "click Panel-Map/Button-Travel", "wait 6");
-            play.Do("click " + OpenAlert() + "/Button-Ok", "wait 1");
+            play.Answer("Ok");
+            play.Do("wait 1");
             Assert.True(MasterManager.Instance.battleMode);
             List<string> names = GameManager.Instance.monsters.OrderBy(m => m.Key).Select(m => m.Value.name).ToList();
             Assert.Equal("MonsterGoblinChief", names[0]);
@@ -362,7 +346,7 @@ public class BattleTests
     [Fact]
     public void ACallingEliteSummonsAMinionIntoTheBattle()
     {
-        using (Play play = Party("Place_Forest"))
+        using (Play play = Play.Party("Place_Forest"))
         {
             MonsterCharacter chief = (MonsterCharacter)GameLibrary.Instance.GetMonster("MonsterGoblinChief");
             chief.level = 10;   // lives long enough to call, and only calls
@@ -385,7 +369,7 @@ public class BattleTests
     [Fact]
     public void ABossFightPlaysBossMusicAndItsLootGoesToTheStash()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             GameManager.Instance.placeGO.monsters.Add("MonsterDragon");
             StartBattle(play, 2);
@@ -405,7 +389,7 @@ public class BattleTests
     [Fact]
     public void DamageDependsOnItsTypeAndTheResistances()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             Character cleric = Player(1);
             cleric.armorIndex = 2;   // Robe_Holy: 10% against magic and divine
@@ -432,7 +416,7 @@ public class BattleTests
     [Fact]
     public void ASleepingTargetTakesACriticalHitAndWakesUp()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             BattleManager.Instance.AddMonster(GameLibrary.Instance.GetMonster("MonsterWolf"));
             Character wolf = GameManager.Instance.monsters[0], cleric = Player(1);
@@ -457,7 +441,7 @@ public class BattleTests
     [Fact]
     public void StunnedAndSleepingCharactersLoseTheirTurn()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             BattleManager.Instance.AddMonster(GameLibrary.Instance.GetMonster("MonsterWolf"));
             Character wolf = GameManager.Instance.monsters[0];
@@ -481,7 +465,7 @@ public class BattleTests
     [Fact]
     public void MonstersAimAtTheMostExposedPlayer()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             BattleManager.Instance.AddMonster(GameLibrary.Instance.GetMonster("MonsterWolf"));
             Character wolf = GameManager.Instance.monsters[0], warrior = Player(0), cleric = Player(1);
@@ -506,7 +490,7 @@ public class BattleTests
     [Fact]
     public void ABuffLastsItsTimerInTurnsThenGoes()
     {
-        using (Play play = Party("Place_Forest"))
+        using (Play play = Play.Party("Place_Forest"))
         {
             Character warrior = Player(0);
             warrior.skills.ForEach(k => k.level = 1);
@@ -537,7 +521,7 @@ public class BattleTests
     [Fact]
     public void ExperienceAndGoldFallForWeakMonstersAndRiseWithTheGroup()
     {
-        using (Play play = Party())
+        using (Play play = Play.Party())
         {
             foreach (Character p in GameManager.Instance.players.Values)
                 p.level = 6;

@@ -7,18 +7,8 @@ public class DungeonTests
 {
     const string Map = "click Panel-Dungeon/nest/MapMarker(Clone)#";   // + room index + "/icon"
 
-    // A new game with two players, the initial quest done, the party in the cave and the master menu shut
-    static Dungeon InCave(Play play, string place = "Place_Cave")
-    {
-        play.Do("click Panel-Menu/Button-NewGame", "click Panel-NewGame/Button-Slot-0", "wait 2");
-        GameManager game = GameManager.Instance;
-        game.CreateNewPlayer(GameLibrary.Instance.playersTypes[0], GameLibrary.Instance.playersClass[0], 0);
-        game.CreateNewPlayer(GameLibrary.Instance.playersTypes[1], GameLibrary.Instance.playersClass[1], 1);
-        game.AddQuestCompleted(game.currentCampaign.initialQuest.name);
-        game.place = place;
-        play.Do("wait 1", "click Panel-Scene/Master");
-        return GameLibrary.Instance.GetPlace("Place_Cave").GetComponent<Dungeon>();
-    }
+    // The cave's dungeon (the tests start at Play.Party("Place_Cave"))
+    static Dungeon Cave { get { return GameLibrary.Instance.GetPlace("Place_Cave").GetComponent<Dungeon>(); } }
 
     static void OpenMap(Play play)
     {
@@ -72,9 +62,8 @@ public class DungeonTests
     [Fact]
     public void TravelToTheCaveAndOpenItsMap()
     {
-        using (var play = new Play())
+        using (var play = Play.Party("Place_Forest"))
         {
-            InCave(play, "Place_Forest");
             play.Do("click Panel-Scene/Master", "click Panel-Master/Button-Map", "click Panel-Map/Panel-MapScroll/Scrollable/Nest/Cave/icon",
                 "click Panel-Map/Button-Travel", "wait 10", "click Panel-Scene/Master");
             Assert.Equal("Place_Cave", GameManager.Instance.place);
@@ -95,9 +84,9 @@ public class DungeonTests
     [Fact]
     public void TheKeyRoomOpensTheBossLair()
     {
-        using (var play = new Play())
+        using (var play = Play.Party("Place_Cave"))
         {
-            Dungeon cave = InCave(play);
+            Dungeon cave = Cave;
             string shown = GoTo(play, 3);                      // out of reach: nothing happens
             Assert.Equal(0, cave.roomIndex);
             Assert.Equal(0, cave.rooms[3].roomType);
@@ -128,9 +117,9 @@ public class DungeonTests
     [Fact]
     public void RoomsRollTrapMonsterEmptyOrTreasure()
     {
-        using (var play = new Play())
+        using (var play = Play.Party("Place_Cave"))
         {
-            Dungeon cave = InCave(play);
+            Dungeon cave = Cave;
             GameManager game = GameManager.Instance;
 
             int gold = game.gold;
@@ -172,9 +161,9 @@ public class DungeonTests
     [Fact]
     public void VendorAndHealingRooms()
     {
-        using (var play = new Play())
+        using (var play = Play.Party("Place_Cave"))
         {
-            Dungeon cave = InCave(play);
+            Dungeon cave = Cave;
             string shown = GoTo(play, 2);
             Assert.Contains("A merchant sells his goods down here.", shown);
             EnchanterScreen enchanter = ScreenHelper.Instance.GetScreen("Panel-Enchanter").GetComponent<EnchanterScreen>();
@@ -196,9 +185,9 @@ public class DungeonTests
     [Fact]
     public void ExitLeadsToTheForestAndForgetsTheRooms()
     {
-        using (var play = new Play())
+        using (var play = Play.Party("Place_Cave"))
         {
-            Dungeon cave = InCave(play);
+            Dungeon cave = Cave;
             GoTo(play, 1, seed: 0);
             OpenMap(play);
             play.Do("click Panel-Dungeon/Button-Exit", "wait 1");
@@ -213,9 +202,9 @@ public class DungeonTests
     [Fact]
     public void ASaveInsideTheCaveContinuesInTheForestWithTheCaveAfresh()
     {
-        using (var play = new Play())
+        using (var play = Play.Party("Place_Cave"))
         {
-            Dungeon cave = InCave(play);
+            Dungeon cave = Cave;
             GoTo(play, 1, seed: 0);
             GoTo(play, 3);
             Assert.True(cave.foundKey);

@@ -8,19 +8,12 @@ public class PartyTests
 {
     const string Sheet = "Panel-PlayerOptions/Panel-PlayerSheet/", Stash = "Panel-PlayerStash/", Equip = "Panel-PlayerStash/playerSpecific/Equip-";
 
-    /// <summary>A new game in the room with a Warrior at chair 1 and a Cleric at chair 3.</summary>
+    /// <summary>A new game in the room with a Warrior at chair 1 and a Cleric at chair 3, the master's menu open.</summary>
     static Play Party(string place = "Place_Room")
     {
-        var play = new Play();
-        AlertWindow.alertCount = 0;
         StashItemDrag.isDragging = false;
-        play.Do("click Panel-Menu/Button-NewGame", "click Panel-NewGame/Button-Slot-0", "wait 2");
-        GameManager game = GameManager.Instance;
-        game.CreateNewPlayer(GameLibrary.Instance.playersTypes[0], GameLibrary.Instance.playersClass[0], 1);
-        game.CreateNewPlayer(GameLibrary.Instance.playersTypes[1], GameLibrary.Instance.playersClass[1], 3);
-        game.place = place;
-        ScreenHelper.Instance.GetScreen("Panel-Master").SetActiveRecursively(false);   // it comes back with the party's buttons
-        play.Do("wait 1");
+        Play play = Play.Party(place, 1, 3);
+        play.Do("key M");   // the stash and the inn are on it
         return play;
     }
 
@@ -34,17 +27,6 @@ public class PartyTests
     {
         foreach (Item item in items)
             GameManager.Instance.AddItemToStash(item);
-    }
-
-    static int Count(string name)
-    {
-        return GameManager.Instance.itemStash.Where(p => p.Key.name == name).Sum(p => p.Value);
-    }
-
-    /// <summary>The path of the newest alert's button.</summary>
-    static string Alert(Play play, string button)
-    {
-        return Regex.Matches(play.Screen(), @"^(Alert-\d+)\r?$", RegexOptions.Multiline).Last().Groups[1].Value + "/Button-" + button;
     }
 
     [Fact]
@@ -77,7 +59,7 @@ public class PartyTests
         Assert.DoesNotContain("Alert-", play.Screen());
         play.Do("click " + Sheet + "Button-UpgradeSkill");             // it has a level: a question first
         Assert.Equal(1, warrior.skills[0].level);
-        play.Do("click " + Alert(play, "Yes"));
+        play.Answer("Yes");
         Assert.Equal(2, warrior.skills[0].level);
         Assert.Equal(0, warrior.skillPoints);
         screen = play.Screen();
@@ -124,20 +106,20 @@ public class PartyTests
 
         play.Do("doubleclick " + Stash + "Slot-2/Sprite");             // double tap: into the first free slot
         Assert.Same(ring, warrior.equippedItems[0]);
-        Assert.Equal(1, Count("Ring"));
+        Assert.Equal(1, Play.InStash("Ring"));
 
         play.Do("click " + Stash + "playerSpecific/Button-Weapon");
         Assert.Contains("itemDescription: [44AA11]" + warrior.characterClass.listWeapons[0].itemName, play.Screen());
 
         play.Do("click " + Stash + "Slot-1/Sprite", "doubleclick " + Stash + "Slot-1/Sprite");   // the boots need level 2
         Assert.Contains("Alert-", play.Screen());
-        Assert.Equal(1, Count("Boots"));
-        play.Do("click " + Alert(play, "Ok"));
+        Assert.Equal(1, Play.InStash("Boots"));
+        play.Answer("Ok");
 
         play.Do("drag " + Stash + "Slot-3/Sprite " + Equip + "0/Sprite");   // the amulet onto the ring: swapped
         Assert.Same(amulet, warrior.equippedItems[0]);
-        Assert.Equal(2, Count("Ring"));
-        Assert.Equal(0, Count("Amulet"));
+        Assert.Equal(2, Play.InStash("Ring"));
+        Assert.Equal(0, Play.InStash("Amulet"));
 
         play.Do("drag " + Equip + "0/Sprite " + Equip + "3/Sprite");   // moved between slots
         Assert.Null(warrior.equippedItems[0]);
@@ -145,12 +127,12 @@ public class PartyTests
 
         play.Do("click " + Equip + "3/Sprite", "doubleclick " + Equip + "3/Sprite");   // double tap: back to the stash
         Assert.Null(warrior.equippedItems[3]);
-        Assert.Equal(1, Count("Amulet"));
+        Assert.Equal(1, Play.InStash("Amulet"));
 
         play.Do("drag " + Stash + "Slot-0/Sprite " + Stash + "Trash");
-        Assert.Equal(2, Count("HealthPotion"));                      // a question first
-        play.Do("click " + Alert(play, "Yes"));
-        Assert.Equal(1, Count("HealthPotion"));
+        Assert.Equal(2, Play.InStash("HealthPotion"));                      // a question first
+        play.Answer("Yes");
+        Assert.Equal(1, Play.InStash("HealthPotion"));
         Assert.Equal(100, GameManager.Instance.gold);                 // no enchanter in the room: deleted
         Assert.Equal("", play.Errors);
     }
@@ -164,9 +146,9 @@ public class PartyTests
         Assert.Equal("icon-sell", ScreenHelper.Instance.GetScreen("Panel-PlayerStash").GetComponent<PlayerStash>().trashCan.spriteName);
         play.Do("drag " + Stash + "Slot-0/Sprite " + Stash + "Trash");
         Assert.Contains("[F0D209]&[000000]5", play.Screen());
-        play.Do("click " + Alert(play, "Yes"));
+        play.Answer("Yes");
         Assert.Equal(105, GameManager.Instance.gold);
-        Assert.Equal(1, Count("HealthPotion"));
+        Assert.Equal(1, Play.InStash("HealthPotion"));
     }
 
     [Fact]
@@ -183,11 +165,11 @@ public class PartyTests
 
         play.Do("drag " + Stash + "Slot-0/Sprite " + Equip + "1/Sprite");   // a potion is no equipment
         Assert.Null(warrior.equippedItems[1]);
-        play.Do("click " + Alert(play, "Ok"));
+        play.Answer("Ok");
 
         play.Do("click " + Equip + "0/Sprite", "doubleclick " + Equip + "0/Sprite");   // no room to unequip
         Assert.Same(amulet, warrior.equippedItems[0]);
-        play.Do("click " + Alert(play, "Ok"));
+        play.Answer("Ok");
         play.Do("drag " + Equip + "0/Sprite " + Stash + "Slot-4/Sprite");
         Assert.Same(amulet, warrior.equippedItems[0]);
         Assert.Equal(20, GameManager.Instance.itemStash.Count);
@@ -204,7 +186,7 @@ public class PartyTests
         string[] counts = Regex.Matches(play.Screen(), "Count: (x\\d+)").Select(m => m.Groups[1].Value).ToArray();
         Assert.Equal(new[] { "x2", "x3" }, counts);
         GameManager.Instance.RemoveItemFromStash(Library("Ring", 4, "Sharp"));   // an equal item removes one of them
-        Assert.Equal(3, Count("Ring"));
+        Assert.Equal(3, Play.InStash("Ring"));
         Assert.Equal(4, GameManager.Instance.itemStash.Count);
     }
 
@@ -262,10 +244,11 @@ public class PartyTests
         Assert.Contains("(x2)", screen);
         Assert.DoesNotContain("ListItem(Clone)#1", screen);          // not the grindstone, not a timed potion
         play.Do("click Panel-PlayerUseItem/Window/nest/ListItem(Clone)");
-        Assert.Equal(2, Count("HealthPotion"));                     // a question first
-        play.Do("click " + Alert(play, "Yes"), "wait 2");
+        Assert.Equal(2, Play.InStash("HealthPotion"));                     // a question first
+        play.Answer("Yes");
+        play.Do("wait 2");
         Assert.Equal(40, warrior.hp);
-        Assert.Equal(1, Count("HealthPotion"));
+        Assert.Equal(1, Play.InStash("HealthPotion"));
         Assert.Contains("[" + Sheet + "Button-Skill-0]", play.Screen());   // back on the sheet
         Assert.Equal("", play.Errors);
     }
@@ -279,14 +262,14 @@ public class PartyTests
         cleric.isDead = true;
         Stock(Library("ResurrectionScroll"));
         play.Do("click Panel-Scene/Chair1", "click Panel-PlayerOptions/Button-UseItem", "click Panel-PlayerUseItem/Window/nest/ListItem(Clone)");
-        play.Do("click " + Alert(play, "Yes"));
+        play.Answer("Yes");
         Assert.Contains("[Panel-PlayerChooseTarget/Button-Cancel]", play.Screen());
         play.Do("click Panel-Scene/Chair1");                        // alive: still choosing
-        Assert.Equal(1, Count("ResurrectionScroll"));
+        Assert.Equal(1, Play.InStash("ResurrectionScroll"));
         play.Do("click Panel-Scene/Chair3", "wait 1");
         Assert.False(cleric.isDead);
         Assert.Equal(1, cleric.hp);
-        Assert.Equal(0, Count("ResurrectionScroll"));
+        Assert.Equal(0, Play.InStash("ResurrectionScroll"));
         Assert.Equal(100, GameManager.Instance.gold);
         string screen = play.Screen();
         Assert.DoesNotContain("Alert-", screen);                    // the necromancer was not asked

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Boomlagoon.JSON;
 using ManagedSteam;
@@ -71,11 +70,6 @@ public class PlatformTests
         while (!condition() && clock.ElapsedMilliseconds < 10000) play.Do("wait 0.1");
     }
 
-    static string LastAlert(Play play)
-    {
-        return Regex.Matches(play.Screen(), @"^Alert-\d+", RegexOptions.Multiline).Cast<Match>().Last().Value;
-    }
-
     static AudioSource Music()
     {
         return ((GameObject)typeof(MediaLibrary).GetField("music", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MediaLibrary.Instance)).audio;
@@ -84,20 +78,10 @@ public class PlatformTests
     // A new game in slot 0 with two players, so the master's menu offers everything; the initial quest counts as done
     static void NewGameWithTwoPlayers(Play play)
     {
-        play.Do("click Panel-Menu/Button-NewGame", "click Panel-NewGame/Button-Slot-0", "wait 2");
-        foreach (int chair in new[] { 1, 2 })
-        {
-            play.Do("click Panel-Scene/Chair" + chair, "click Panel-NewPlayer/Button-Add");
-            play.Do("click " + LastAlert(play) + "/Button-Yes", "wait 2");
-        }
+        play.NewGame();
+        play.Seat(1);
+        play.Seat(2);
         GameManager.Instance.AddQuestCompleted(GameManager.Instance.currentCampaign.initialQuest.name);
-    }
-
-    // Opens the master's menu (again, so that it shows what the place offers) and clicks that button
-    static void Master(Play play, string button)
-    {
-        for (int i = 0; i < 20 && !play.Screen().Contains("[Panel-Master/Button-" + button + "]"); i++) play.Do("key M");
-        play.Do("click Panel-Master/Button-" + button);
     }
 
     // A battle in the fields against the first monster offered
@@ -105,7 +89,7 @@ public class PlatformTests
     {
         GameManager.Instance.place = "Place_Fields";
         play.Do("wait 2");
-        Master(play, "Battle");
+        play.Master("Battle");
         play.Do("click Panel-Battle/nest/ListItem(Clone)#0", "click Panel-Battle/Button-Fight", "wait 2");
     }
 
@@ -126,7 +110,7 @@ public class PlatformTests
     static void OpenGetGold(Play play)
     {
         play.Do("click Panel-Menu/Button-Shop", "click Panel-Shop/Button-NextCategory", "click Panel-Shop/Button-Goodie-1", "click Panel-Shop/Button-Buy");
-        play.Do("click " + LastAlert(play) + "/Button-GetGold");
+        play.Answer("GetGold");
     }
 
     [Fact]
@@ -154,13 +138,13 @@ public class PlatformTests
         {
             GameManager before = GameManager.Instance;
             play.Do("click Panel-Menu/Button-System", "click Panel-System/Button-Spanish");
-            play.Do("click " + LastAlert(play) + "/Button-No");
+            play.Answer("No");
             Assert.Equal(LanguageCode.EN, Language.CurrentLanguage());
             Assert.Same(before, GameManager.Instance);
 
             play.Do("click Panel-System/Button-German");
             Assert.Contains("Change the language to [559911]German[000000]?", play.Screen());
-            play.Do("click " + LastAlert(play) + "/Button-Yes");
+            play.Answer("Yes");
             Assert.Equal(LanguageCode.DE, Language.CurrentLanguage());
             Assert.Equal("German", Crypt.Instance.getPlayerPrefs("LangCode"));
             Assert.NotSame(before, GameManager.Instance);
@@ -186,7 +170,8 @@ public class PlatformTests
             Assert.Contains("Cloud: off", play.Screen());
             Assert.Same(before, GameManager.Instance);
 
-            play.Do("click " + LastAlert(play) + "/Button-Ok", "click Panel-System/Button-Cloud", "wait 1");
+            play.Answer("Ok");
+            play.Do("click Panel-System/Button-Cloud", "wait 1");
             Assert.NotSame(before, GameManager.Instance);
             Assert.Contains("[Panel-Menu/Button-NewGame]", play.Screen());
         }
@@ -221,13 +206,13 @@ public class PlatformTests
             play.Do("wait 2");
             Assert.Equal("music_open-places", Music().clip.name);
 
-            Master(play, "Map");
+            play.Master("Map");
             play.Do("click Panel-Map/Panel-MapScroll/Scrollable/Nest/Town/icon", "click Panel-Map/Button-Travel");
             Assert.Equal(0.5f, GameObject.Find("effect_horse").audio.volume);   // an effect, at the sound volume
             play.Do("wait 6", "click Panel-Map/Button-Close");
             Assert.Equal("music_village", Music().clip.name);
             Assert.Equal(0.4f, Music().volume);
-            Master(play, "Inn");
+            play.Master("Inn");
             play.Do("click Panel-Rest/Button-Tavern");
             Assert.Equal("music_tavern", Music().clip.name);
             play.Do("click Panel-Tavern/Button-Close", "click Panel-Rest/Button-Close", "wait 2");

@@ -8,13 +8,9 @@ public class QuestTests
     static Play NewGame()
     {
         var play = new Play();
-        play.Do("click Panel-Menu/Button-NewGame", "click Panel-NewGame/Button-Slot-0", "wait 1");
-        foreach (int chair in new[] { 0, 1 })
-        {
-            play.Do("click Panel-Scene/Chair" + chair, "click Panel-NewPlayer/Button-Add");
-            Answer(play, "Yes");
-            play.Do("wait 3");
-        }
+        play.NewGame();
+        play.Seat(0);
+        play.Seat(1);
         return play;
     }
 
@@ -35,20 +31,12 @@ public class QuestTests
         return play;
     }
 
-    // The newest alert's button (alerts are named Alert-n, n counting on)
-    static void Answer(Play play, string button)
-    {
-        AlertWindow newest = Object.FindObjectsOfType<AlertWindow>().OrderBy(a => int.Parse(a.name.Substring(6))).Last();
-        play.Do("click " + newest.name + "/Button-" + button);
-    }
-
     // The master menu's quest button, once the master is free (his menu opened first)
     static void Quest(Play play)
     {
         play.Do("wait 0.1");
         for (int i = 0; i < 10 && !MasterManager.Instance.isAvailable; i++) play.Do("wait 1");
-        if (Game.Find("Panel-Master") == null) play.Do("key M");
-        play.Do("click Panel-Master/Button-Quest");
+        play.Master("Quest");
     }
 
     // Panel-QuestCreate on the quest type of that name, then its Create
@@ -98,7 +86,7 @@ public class QuestTests
         for (int i = 0; i < 200 && MasterManager.Instance.battleMode; i++)
             play.Do(Game.Find("Panel-PlayerBattle") != null ? "click Panel-PlayerBattle/Button-Run" : "wait 1");
         play.Do("wait 1");
-        Answer(play, "Ok");
+        play.Answer("Ok");
     }
 
     // Panel-Battle with these of the place's monsters (by their row), fought to the victory, which is closed
@@ -126,7 +114,7 @@ public class QuestTests
         for (int i = 0, idle = 0; i < 100 && idle < 3; i++)
         {
             idle++;
-            if (AlertWindow.alertCount > 0) { Answer(play, "Ok"); idle = 0; }
+            if (AlertWindow.alertCount > 0) { play.Answer("Ok"); idle = 0; }
             if (MasterManager.Instance.battleMode) { Fight(play); idle = 0; battles++; }
             if (Game.Find("Panel-Victory") != null) { play.Do("wait 2", "click Panel-Victory/Button-Close"); idle = 0; }
             if (Game.Find("Panel-Map") != null) idle = 0;
@@ -147,15 +135,10 @@ public class QuestTests
 
     static void SaveAndContinue(Play play)
     {
-        if (Game.Find("Panel-Master") == null) play.Do("key M");
-        play.Do("click Panel-Master/Button-System", "click Panel-System/Button-SaveAndExit", "wait 1");
+        play.Master("System");
+        play.Do("click Panel-System/Button-SaveAndExit", "wait 1");
         play.Restart(splash: false);
         play.Do("click Panel-Menu/Button-Continue", "wait 2");
-    }
-
-    static int InStash(string itemName)
-    {
-        return GameManager.Instance.itemStash.Where(kv => kv.Key.name == itemName).Sum(kv => kv.Value);
     }
 
     // The music playing (MediaLibrary keeps it private)
@@ -194,7 +177,7 @@ public class QuestTests
             // Then its battle: the two rats
             play.Do("click Panel-GoToNextChat/Button-Next", "wait 1");
             Assert.Empty(Balloons());
-            Answer(play, "Ok");
+            play.Answer("Ok");
             play.Do("wait 2");
             Assert.Equal(new[] { "MonsterRat", "MonsterRat" }, game.monsters.Values.Select(m => m.name));
             Fight(play);
@@ -213,7 +196,7 @@ public class QuestTests
             Assert.False(game.isInitialQuestNotCompleted());
             Assert.Null(game.currentQuest);
             Assert.Contains("Quest_Initial", game.questsCompleted);
-            Assert.Equal(1, InStash("HealthPotion"));
+            Assert.Equal(1, Play.InStash("HealthPotion"));
             if (Game.Find("Panel-Master") == null) play.Do("key M");
             Assert.NotNull(Game.Find("Panel-Master/Button-Map"));
             Assert.DoesNotContain("Exception", play.Errors);
@@ -307,7 +290,7 @@ public class QuestTests
             Assert.Equal(new[] { "Monster: Humans in our forest! Get them!" }, Balloons());
             Chat(play);
             play.Do("wait 1");
-            Answer(play, "Ok");
+            play.Answer("Ok");
             play.Do("wait 2");
             Assert.Equal(new[] { "MonsterGoblinChief", "MonsterGoblin" }, game.monsters.Values.Select(m => m.name));
 
@@ -328,7 +311,7 @@ public class QuestTests
             Assert.Equal(QuestState.Started, game.currentQuest.questState);
             Chat(play);
             play.Do("wait 1");
-            Answer(play, "Ok");
+            play.Answer("Ok");
             play.Do("wait 2");
             Fight(play);
             play.Do("wait 2", "click Panel-Victory/Button-Close", "wait 1");
@@ -396,16 +379,16 @@ public class QuestTests
                 Chat(play);
                 play.Do("click Panel-Quest/Button-Battle");
                 Battle(play, 0, 0, 0);
-                Assert.Equal(Mathf.Min(InStash("RatTail"), 2), game.currentQuest.currentHowMany);
+                Assert.Equal(Mathf.Min(Play.InStash("RatTail"), 2), game.currentQuest.currentHowMany);
             }
             Assert.Equal(QuestState.Completed, game.currentQuest.questState);
-            int tails = InStash("RatTail");
+            int tails = Play.InStash("RatTail");
 
             Quest(play);
             Chat(play);
             TravelTo(play, "Town");
             Deliver(play);
-            Assert.Equal(tails - 2, InStash("RatTail"));
+            Assert.Equal(tails - 2, Play.InStash("RatTail"));
             Assert.Contains("Quest_Collect", game.questsCompleted);
         }
     }
@@ -468,7 +451,7 @@ public class QuestTests
             var fought = new System.Collections.Generic.List<string>();
             for (int i = 0; i < 60 && game.currentQuest.questState == QuestState.Started; i++)
             {
-                if (AlertWindow.alertCount > 0) Answer(play, "Ok");
+                if (AlertWindow.alertCount > 0) play.Answer("Ok");
                 if (MasterManager.Instance.battleMode)
                 {
                     fought.Add(string.Join(",", game.monsters.Values.Select(m => m.name).Distinct()));
@@ -500,7 +483,7 @@ public class QuestTests
             play.Do("click Panel-QuestCreate/Button-Create", "wait 1");
             Chat(play);
             play.Do("wait 1");
-            Answer(play, "Ok");
+            play.Answer("Ok");
             play.Do("wait 2");
             RunAway(play);
             Quest(play);
@@ -513,11 +496,11 @@ public class QuestTests
             Quest(play);
             Assert.Equal(new[] { "Button-Close", "Button-Abandon", "Button-Restart" }, Game.Find("Panel-Quest").GetComponentsInChildren<GUIButton>().Select(b => b.name));
             play.Do("click Panel-Quest/Button-Abandon");
-            Answer(play, "No");
+            play.Answer("No");
             Assert.Equal("Quest_Ambush", game.currentQuest.name);
             Quest(play);
             play.Do("click Panel-Quest/Button-Abandon");
-            Answer(play, "Yes");
+            play.Answer("Yes");
             Assert.Null(game.currentQuest);
             Assert.DoesNotContain("Quest_Scout", game.questsCompleted);
             Assert.Equal("", Saved("Quest"));
@@ -537,7 +520,7 @@ public class QuestTests
             play.Do("click Panel-Quest/Button-Travel");   // the lair is off the map: straight there
             Assert.Equal("Place_Lair", game.place);
             Quest(play);
-            Answer(play, "Ok");
+            play.Answer("Ok");
             play.Do("wait 2");
             RunAway(play);
             Assert.Equal(QuestState.Failed, game.currentQuest.questState);
@@ -565,7 +548,7 @@ public class QuestTests
             Chat(play);
             play.Do("click Panel-Quest/Button-Travel");
             Quest(play);
-            Answer(play, "Ok");
+            play.Answer("Ok");
             play.Do("wait 2");
             Fight(play);
             play.Do("wait 2", "click Panel-Victory/Button-Close", "wait 1");

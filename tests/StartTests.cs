@@ -4,26 +4,6 @@ using Xunit;
 
 public class StartTests
 {
-    // The open alert's button (alerts are named Alert-n, n counting on across games)
-    static void Answer(Play play, string button)
-    {
-        string line = play.Screen().Split('\n').Last(l => l.Contains("[Alert-") && l.Contains("/Button-" + button + "]"));
-        play.Do("click " + line.Trim().Trim('[', ']'));
-    }
-
-    static void NewGame(Play play, int slot)
-    {
-        play.Do("click Panel-Menu/Button-NewGame", "click Panel-NewGame/Button-Slot-" + slot, "wait 1");
-    }
-
-    // Adds the player the new-player panel shows first at that chair, and waits for the player's chat line
-    static void Seat(Play play, int chair)
-    {
-        play.Do("click Panel-Scene/Chair" + chair, "click Panel-NewPlayer/Button-Add");
-        Answer(play, "Yes");
-        play.Do("wait 5");
-    }
-
     static void SaveAndExit(Play play)
     {
         play.Do("click Panel-Master/Button-System", "click Panel-System/Button-SaveAndExit", "wait 1");
@@ -86,11 +66,11 @@ public class StartTests
             Assert.DoesNotContain("Panel-Menu", screen);
             Assert.Contains("Tap an empty chair", screen);
             Assert.DoesNotContain("[Panel-Master/", screen);
-            Seat(play, 0);
+            play.Seat(0);
             screen = play.Screen();
             Assert.Contains("Tap an empty chair", screen);   // one player is not a party yet
             Assert.DoesNotContain("[Panel-Master/", screen);
-            Seat(play, 1);
+            play.Seat(1);
             Assert.Contains("[Panel-Master/Button-Quest]", play.Screen());
             Assert.True(play.Errors == "", play.Errors);
         }
@@ -101,7 +81,7 @@ public class StartTests
     {
         using (var play = new Play())
         {
-            NewGame(play, 0);
+            play.NewGame(0);
             play.Do("click Panel-Scene/Chair3", "click Panel-NewPlayer/Button-NextCharacter", "click Panel-NewPlayer/Button-NextClass", "click Panel-NewPlayer/Button-Skill-2");
             Character hipster = GameLibrary.Instance.playersTypes[1];
             CharacterClass cleric = GameLibrary.Instance.playersClass[1];
@@ -117,7 +97,7 @@ public class StartTests
             screen = play.Do("click Panel-NewPlayer/Button-Add", "screen");
             Assert.Contains("[44AA44]" + hipster.charName + "[000000] the [44AA44]" + cleric.className, screen);
             Assert.Equal(0, GameManager.Instance.players.Count);   // asked first
-            Answer(play, "Yes");
+            play.Answer("Yes");
             Character player = GameManager.Instance.players[3];
             Assert.Equal("Player-Hipster", player.name);
             Assert.Equal("Cleric", player.characterClass.name);
@@ -139,9 +119,9 @@ public class StartTests
     {
         using (var play = new Play())
         {
-            NewGame(play, 1);
-            Seat(play, 0);
-            Seat(play, 2);
+            play.NewGame(1);
+            play.Seat(0);
+            play.Seat(2);
             GameManager game = GameManager.Instance;
             game.AddQuestCompleted(game.currentCampaign.initialQuest.name);
             game.place = "Place_Town";
@@ -184,18 +164,18 @@ public class StartTests
     {
         using (var play = new Play())
         {
-            NewGame(play, 1);
-            Seat(play, 0);
+            play.NewGame(1);
+            play.Seat(0);
             GameManager.Instance.ExitGame();
 
-            NewGame(play, 1);
-            Answer(play, "No");
+            play.NewGame(1);
+            play.Answer("No");
             Assert.True(GameManager.Instance.menuScreen);
             Assert.DoesNotContain("Panel-NewGame", play.Screen());
             Assert.True(Crypt.Instance.hasKey("1player0"));
 
-            NewGame(play, 1);
-            Answer(play, "Yes");
+            play.NewGame(1);
+            play.Answer("Yes");
             play.Do("wait 1");
             Assert.False(GameManager.Instance.menuScreen);
             Assert.Empty(GameManager.Instance.players);
@@ -210,11 +190,11 @@ public class StartTests
     {
         using (var play = new Play())
         {
-            NewGame(play, 1);
+            play.NewGame(1);
             GameManager.Instance.ExitGame();
-            NewGame(play, 0);
-            Seat(play, 0);
-            Seat(play, 1);
+            play.NewGame(0);
+            play.Seat(0);
+            play.Seat(1);
             GameManager game = GameManager.Instance;
             game.AddQuestCompleted(game.currentCampaign.initialQuest.name);
             game.AddQuestCompleted(game.currentCampaign.endQuest.name);
@@ -227,7 +207,7 @@ public class StartTests
             Assert.DoesNotContain("Button-GamePlus-1", screen);
             play.Do("click Panel-LoadGame/Button-GamePlus-0");
             Assert.True(game.menuScreen);   // asked first
-            Answer(play, "Yes");
+            play.Answer("Yes");
             play.Do("wait 1");
 
             Assert.False(game.menuScreen);
@@ -246,9 +226,9 @@ public class StartTests
     {
         using (var play = new Play())
         {
-            NewGame(play, 0);
-            Seat(play, 0);
-            Seat(play, 1);
+            play.NewGame(0);
+            play.Seat(0);
+            play.Seat(1);
             GameManager game = GameManager.Instance;
             game.AddQuestCompleted(game.currentCampaign.initialQuest.name);
             game.place = "Place_Town";
@@ -282,12 +262,12 @@ public class StartTests
     {
         using (var play = new Play())
         {
-            NewGame(play, 0);
-            Seat(play, 0);
-            Seat(play, 1);
-            Seat(play, 2);
+            play.NewGame(0);
+            play.Seat(0);
+            play.Seat(1);
+            play.Seat(2);
             SaveAndExit(play);
-            NewGame(play, 2);
+            play.NewGame(2);
             GameManager game = GameManager.Instance;
             Assert.Empty(game.players);
             Assert.Equal(91, game.gold);
@@ -307,20 +287,20 @@ public class StartTests
     {
         using (var play = new Play())
         {
-            NewGame(play, 0);
-            Seat(play, 0);
-            Seat(play, 1);
+            play.NewGame(0);
+            play.Seat(0);
+            play.Seat(1);
             GameManager game = GameManager.Instance;
             Assert.True(game.SpendGold(95));
             Assert.False(game.SpendGold(6));
             Assert.Equal(5, game.gold);
 
             play.Do("click Panel-Scene/Chair2", "click Panel-NewPlayer/Button-Add");
-            Answer(play, "Yes");
+            play.Answer("Yes");
             Assert.Equal(5, game.gold);
             Assert.Equal(2, game.players.Count);
             Assert.Equal("5", Crypt.Instance.getPlayerPrefs("gold"));
-            Answer(play, "GetGold");   // Panel-GetGold opens, and without Steam says so
+            play.Answer("GetGold");   // Panel-GetGold opens, and without Steam says so
             Assert.Contains("Label-Title: " + Language.Get("GetGold_Title", "Interface"), play.Screen());
         }
     }
@@ -330,10 +310,10 @@ public class StartTests
     {
         using (var play = new Play())
         {
-            NewGame(play, 0);
-            Seat(play, 0);
-            Seat(play, 1);
-            Seat(play, 2);
+            play.NewGame(0);
+            play.Seat(0);
+            play.Seat(1);
+            play.Seat(2);
             GameManager game = GameManager.Instance;
             Assert.Equal(91, game.gold);   // free, free, then 10 less Grandma's tenth
 
@@ -341,14 +321,14 @@ public class StartTests
             Assert.Contains("Button-Add: " + Language.Get("NewPlayer_Locked", "Interface"), play.Screen());
             play.Do("click Panel-NewPlayer/Button-Add");
             Assert.DoesNotContain("/Button-Yes]", play.Screen());   // told, not asked
-            Answer(play, "Ok");
+            play.Answer("Ok");
             play.Do("click Panel-NewPlayer/Button-Close");
 
             game.goodies.Find(g => g.canHave5Players).isActive = true;
             game.GainGold(1000);
-            Seat(play, 3);
+            play.Seat(3);
             Assert.Equal(1091 - 80, game.gold);
-            Seat(play, 4);
+            play.Seat(4);
             Assert.Equal(1011 - 250, game.gold);   // 270, but never more than 250
             Assert.Equal(5, game.players.Count);
         }
@@ -359,8 +339,8 @@ public class StartTests
     {
         using (var play = new Play())
         {
-            NewGame(play, 0);
-            Seat(play, 0);   // the nerd warrior
+            play.NewGame(0);
+            play.Seat(0);   // the nerd warrior
             GameManager game = GameManager.Instance;
             GameLibrary library = GameLibrary.Instance;
             game.CreateNewPlayer(library.GetPlayerByName("Player-Hipster"), library.GetClassByName("Cleric"), 1);
@@ -378,7 +358,7 @@ public class StartTests
 
             game.allTimeQuestsCompleted.Add("DLC_SpecialGuest");
             play.Do("click Panel-NewPlayer/Button-NextCharacter", "click Panel-NewPlayer/Button-Add");
-            Answer(play, "Yes");
+            play.Answer("Yes");
             Assert.Equal("Player-SpecialGuest", game.players[1].name);
             Assert.Equal("Paladin", game.players[1].characterClass.name);
         }
@@ -389,9 +369,9 @@ public class StartTests
     {
         using (var play = new Play())
         {
-            NewGame(play, 0);
-            Seat(play, 0);
-            Seat(play, 1);
+            play.NewGame(0);
+            play.Seat(0);
+            play.Seat(1);
             GameManager game = GameManager.Instance;
             Character second = game.players[1];
             game.players.Remove(1);
@@ -414,9 +394,9 @@ public class StartTests
     {
         using (var play = new Play())
         {
-            NewGame(play, 0);
-            Seat(play, 0);
-            Seat(play, 1);
+            play.NewGame(0);
+            play.Seat(0);
+            play.Seat(1);
             GameManager game = GameManager.Instance;
             play.Do("key M");
             Assert.NotNull(Game.Find("Panel-Master"));   // held open while the first quest is pending

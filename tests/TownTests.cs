@@ -1,37 +1,18 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 // The town's services through the host: the blacksmith, the enchanter, the room shop, the tavern and the strange guy.
-public class TownTests : IDisposable
+public class TownTests
 {
-    // Alerts left open would hold battles and quests in the tests that follow
-    public TownTests() { AlertWindow.alertCount = 0; }
-    public void Dispose() { AlertWindow.alertCount = 0; }
-
     /// <summary>A new game in the town: a warrior (chair 0) and a cleric (chair 1), more players up to chair 4, 1000 gold, the master's menu open.</summary>
     static Play Town(int players = 2)
     {
-        var play = new Play();
-        play.Do("click Panel-Menu/Button-NewGame", "click Panel-NewGame/Button-Slot-0", "wait 1");
-        GameManager game = GameManager.Instance;
-        for (int i = 0; i < players; i++)
-            game.CreateNewPlayer(GameLibrary.Instance.playersTypes[i % 3], GameLibrary.Instance.playersClass[i % 2], i);
-        Crypt.Instance.deleteKey(game.currentSavedGame + "InitialQuestNotCompleted");
-        game.place = "Place_Town";
-        game.gold = 1000;
-        ScreenHelper.Instance.GetScreen("Panel-Master").SetActiveRecursively(false);
+        Play play = Play.Party("Place_Town", Enumerable.Range(0, players).ToArray());
+        Game.gold = 1000;
         play.Do("key M");
         return play;
-    }
-
-    /// <summary>Clicks a button of the newest alert open (alerts are numbered for the whole run).</summary>
-    static void Answer(Play play, string button)
-    {
-        Match last = Regex.Matches(play.Screen(), @"\[(Alert-\d+)/Button-" + button + @"\]").Last();
-        play.Do("click " + last.Groups[1].Value + "/Button-" + button);
     }
 
     static GameManager Game { get { return GameManager.Instance; } }
@@ -46,8 +27,6 @@ public class TownTests : IDisposable
     }
 
     static Goodie Goodie(string name) { return Game.goodies.Find(g => g.name == name); }
-
-    static int InStash(string name) { return Game.itemStash.Where(p => p.Key.name == name).Sum(p => p.Value); }
 
     // Job 1 ----------------------------------------------------------------------------------------------------
 
@@ -64,7 +43,7 @@ public class TownTests : IDisposable
         Assert.Contains("&[000000]150", screen);
 
         play.Do("click Panel-Blacksmith/Button-Craft");
-        Answer(play, "Yes");
+        play.Answer("Yes");
         Assert.Contains("labelChance: 10-20", play.Screen());
         play.Do("wait 8");
 
@@ -76,7 +55,7 @@ public class TownTests : IDisposable
         Assert.Contains(T("Blacksmith_ItemDelivered"), screen);
         Assert.Contains("itemName: " + T("Blacksmith_Locked"), screen);   // Sword_Steel needs a level 2 blacksmith
         Assert.True(ScreenHelper.Instance.GetScreen("Panel-Blacksmith").GetComponent<BlacksmithScreen>().bsExperienceBar.sliderValue > 0);
-        Answer(play, "Ok");
+        play.Answer("Ok");
 
         play.Do("click Panel-Blacksmith/Button-Armor", "click Panel-Blacksmith/Button-NextPlayer");
         screen = play.Screen();
@@ -102,7 +81,7 @@ public class TownTests : IDisposable
         Assert.Contains("&[000000]105", play.Screen());   // 150 x 0.7
 
         play.Do("click Panel-Blacksmith/Button-Craft");
-        Answer(play, "Yes");
+        play.Answer("Yes");
         play.Do("wait 8");
         Assert.Equal(895, Game.gold);
     }
@@ -113,21 +92,21 @@ public class TownTests : IDisposable
         using var play = Town();
         Game.extraLucky = -20;   // the roll always fails
         play.Do("click Panel-Master/Button-Blacksmith", "click Panel-Blacksmith/Button-Craft");
-        Answer(play, "Yes");
+        play.Answer("Yes");
         play.Do("wait 4");
         Assert.Contains(T("Blacksmith_Failed_Title"), play.Screen());
         Assert.Equal(0, Game.players[0].weaponIndex);
         Assert.Equal(850, Game.gold);
 
-        Answer(play, "Yes");   // another try, paid again
+        play.Answer("Yes");   // another try, paid again
         Assert.Equal(700, Game.gold);
         play.Do("wait 4");
-        Answer(play, "No");
+        play.Answer("No");
 
         Game.blacksmith.level = 16;   // 95%: the threshold stops at 2
         Game.extraLucky = 20;
         play.Do("click Panel-Blacksmith/Button-Craft");
-        Answer(play, "Yes");
+        play.Answer("Yes");
         Assert.Contains("labelChance: 2-20", play.Screen());
         play.Do("wait 8");
         Assert.Equal(1, Game.players[0].weaponIndex);
@@ -139,13 +118,13 @@ public class TownTests : IDisposable
         using var play = Town();
         play.Do("click Panel-Master/Button-Blacksmith", "click Panel-Blacksmith/Button-Improve");
         Assert.Contains(T("Blacksmith_Improve_Title"), play.Screen());
-        Answer(play, "Ok");   // an alert: nothing to improve
+        play.Answer("Ok");   // an alert: nothing to improve
 
         for (int i = 0; i < 9; i++)
             Game.AddItemToStash(GameLibrary.Instance.GetItem("Grindstone"));
         play.Do("click Panel-Blacksmith/Button-Improve");
-        Answer(play, "Yes");
-        Assert.Equal(0, InStash("Grindstone"));
+        play.Answer("Yes");
+        Assert.Equal(0, Play.InStash("Grindstone"));
         Assert.Equal(2, Game.blacksmith.level);           // 9 x 12 = 108, 100 to level 2
         Assert.Equal(8, Game.blacksmith.experienceTarget);
 
@@ -169,11 +148,11 @@ public class TownTests : IDisposable
 
         Game.gold = 100;
         play.Do("click Panel-Blacksmith/Button-Armor", "click Panel-Blacksmith/Button-Craft");
-        Answer(play, "Yes");
+        play.Answer("Yes");
         Assert.Contains("Button-GetGold", play.Screen());
         Assert.Equal(100, Game.gold);
         Assert.Equal(0, Game.players[0].armorIndex);
-        Answer(play, "Close");
+        play.Answer("Close");
     }
 
     // Job 2 ----------------------------------------------------------------------------------------------------
@@ -197,9 +176,9 @@ public class TownTests : IDisposable
         play.Do("click Panel-Enchanter/subwindow/Button-Tab-0", "wait 1",
             "click Panel-Enchanter/subwindow/listPanel/nest/EnchanterListItem(Clone)#0");
         Assert.Contains("Label-Title: Buy item", play.Screen());
-        Answer(play, "Yes");
+        play.Answer("Yes");
         Assert.Equal(990, Game.gold);
-        Assert.Equal(1, InStash("HealthPotion"));
+        Assert.Equal(1, Play.InStash("HealthPotion"));
 
         play.Do("click Panel-Enchanter/subwindow/Button-Close");
         screen = play.Screen();
@@ -217,14 +196,14 @@ public class TownTests : IDisposable
             Game.itemStash.Add(amulet.NewItem(level, null, null), 1);
         play.Do("click Panel-Master/Button-Enchanter", "wait 1", "click Panel-Enchanter/subwindow/listPanel/nest/EnchanterListItem(Clone)#0");
         Assert.Contains(T("Stash_Full"), play.Screen());
-        Answer(play, "Ok");
+        play.Answer("Ok");
         Assert.Equal(1000, Game.gold);
 
         Game.itemStash.Clear();
         Game.gold = 5;
         play.Do("click Panel-Enchanter/subwindow/listPanel/nest/EnchanterListItem(Clone)#0");
         Assert.Contains(T("Enchanter_OutOfGold"), play.Screen());
-        Answer(play, "Close");
+        play.Answer("Close");
         Assert.Empty(Game.itemStash);
 
         play.Do("click Panel-Enchanter/subwindow/Button-Close", "wait 1");
@@ -238,7 +217,7 @@ public class TownTests : IDisposable
         Game.AddItemToStash(GameLibrary.Instance.GetItem("StrengthPotion"));
         play.Do("click Panel-Master/Button-Enchanter", "wait 1", "drag Panel-PlayerStash/Slot-0/Sprite Panel-PlayerStash/Trash");
         Assert.Contains("&[000000]12", play.Screen());
-        Answer(play, "Yes");
+        play.Answer("Yes");
         Assert.Equal(1012, Game.gold);
         Assert.Empty(Game.itemStash);
     }
@@ -343,7 +322,7 @@ public class TownTests : IDisposable
         play.Do("click Panel-Shop/Button-NextCategory", "click Panel-Shop/Button-Goodie-1", "click Panel-Shop/Button-Buy");
         Assert.Contains(T("Shop_OutOfGold"), play.Screen());   // Master_Yoga: 100
         Assert.False(Goodie("Master_Yoga").isActive);
-        Answer(play, "Close");
+        play.Answer("Close");
     }
 
     // Job 4 ----------------------------------------------------------------------------------------------------
@@ -379,14 +358,14 @@ public class TownTests : IDisposable
         Game.CreateNewPlayer(GameLibrary.Instance.playersTypes[0], GameLibrary.Instance.playersClass[1], 4);
         play.Do("click Panel-Tavern/selectedWindow/Button-AddToGroup");
         Assert.Contains(T("Tavern_Max"), play.Screen());
-        Answer(play, "Ok");
+        play.Answer("Ok");
         Assert.Single(Game.tavernPlayers);
 
         play.Do("click Panel-Tavern/selectedWindow/Button-DeletePlayer");
-        Answer(play, "No");
+        play.Answer("No");
         Assert.Single(Game.tavernPlayers);
         play.Do("click Panel-Tavern/selectedWindow/Button-DeletePlayer");
-        Answer(play, "Yes");
+        play.Answer("Yes");
         Assert.Empty(Game.tavernPlayers);
         Assert.True(Says(play.Screen(), ChatCategory.DeletePlayer));
 
@@ -394,15 +373,15 @@ public class TownTests : IDisposable
             play.Do("click Panel-Tavern/Button-Remove-" + chair);
         play.Do("click Panel-Tavern/Button-Close");
         Assert.Contains(T("Tavern_Min"), play.Screen());   // one at the table
-        Answer(play, "Ok");
+        play.Answer("Ok");
         for (int i = 0; i < 3; i++)
         {
             play.Do("click Panel-Tavern/selectedWindow/Button-DeletePlayer");
-            Answer(play, "Yes");
+            play.Answer("Yes");
         }
         play.Do("click Panel-Tavern/selectedWindow/Button-DeletePlayer");
         Assert.Contains(T("Tavern_Min"), play.Screen());   // two players left in all
-        Answer(play, "Ok");
+        play.Answer("Ok");
         Assert.Equal(2, Game.allPlayers.Count);
     }
 
@@ -415,19 +394,19 @@ public class TownTests : IDisposable
         grandma.skills[1].level = 1;
         play.Do("click Panel-Master/Button-Inn", "click Panel-Rest/Button-Tavern", "click Panel-Tavern/Button-Remove-2",
             "click Panel-Tavern/selectedWindow/Button-ResetSkills");
-        Answer(play, "No");
+        play.Answer("No");
         Assert.Equal(1000, Game.gold);
         play.Do("click Panel-Tavern/selectedWindow/Button-ResetSkills");
-        Answer(play, "Yes");
+        play.Answer("Yes");
         Assert.Equal(950, Game.gold);
         Assert.Equal(3, grandma.skillPoints);
         Assert.All(grandma.skills, s => Assert.Equal(0, s.level));
 
         Game.gold = 10;
         play.Do("click Panel-Tavern/selectedWindow/Button-ResetSkills");
-        Answer(play, "Yes");
+        play.Answer("Yes");
         Assert.Contains(T("ResetPlayer_NotEnoughGold"), play.Screen());
-        Answer(play, "Close");
+        play.Answer("Close");
 
         play.Do("click Panel-Tavern/selectedWindow/Button-OpenSheet");
         Assert.Contains("Panel-PlayerOptions", play.Screen());
@@ -447,7 +426,7 @@ public class TownTests : IDisposable
         Assert.Contains(T("ResetPlayer_Skills") + " [F0D209]&[000000]150.", play.Screen());
         play.Do("click Panel-Scene/Chair1");
         Assert.Contains(cleric.charName + ", " + cleric.characterClass.className, play.Screen());
-        Answer(play, "Yes");
+        play.Answer("Yes");
         Assert.Equal(850, Game.gold);
         Assert.Equal(2, cleric.skillPoints);
         Assert.Equal(0, cleric.skills[2].level);
@@ -455,7 +434,7 @@ public class TownTests : IDisposable
 
         play.Do("key M", "click Panel-Master/Button-ResetPlayers", "click Panel-ResetPlayers/Button-RemovePlayer", "click Panel-Scene/Chair2");
         Assert.Contains(T("ResetPlayer_ConfirmRemoving"), play.Screen());
-        Answer(play, "Yes");
+        play.Answer("Yes");
         Assert.Equal(new[] { 0, 1 }, Game.players.Keys.OrderBy(k => k));
         Assert.Empty(play.Errors);
     }
@@ -466,16 +445,16 @@ public class TownTests : IDisposable
         using var play = Town();
         play.Do("click Panel-Master/Button-ResetPlayers", "click Panel-ResetPlayers/Button-RemovePlayer");
         Assert.Contains(T("ResetPlayer_ErrorRemoving"), play.Screen());
-        Answer(play, "Ok");
+        play.Answer("Ok");
 
         Game.gold = 100;
         play.Do("click Panel-ResetPlayers/Button-ResetSkills", "click Panel-ResetPlayers/Button-Cancel");
         Assert.Contains(T("ResetPlayer_Intro"), play.Screen());
         play.Do("click Panel-ResetPlayers/Button-ResetSkills", "click Panel-Scene/Chair0");
-        Answer(play, "Yes");
+        play.Answer("Yes");
         Assert.Contains(T("ResetPlayer_NotEnoughGold"), play.Screen());
         Assert.Equal(100, Game.gold);
-        Answer(play, "Close");
+        play.Answer("Close");
         Assert.Equal(2, Game.players.Count);
     }
 }

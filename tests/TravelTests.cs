@@ -7,28 +7,6 @@ public class TravelTests
 {
     const string Nest = "Panel-Map/Panel-MapScroll/Scrollable/Nest/";
 
-    // A game in slot 0 at that place: two level 1 players at the table, the initial quest done, the master's menu closed
-    static Play Party(string place)
-    {
-        var play = new Play();
-        play.Do("click Panel-Menu/Button-NewGame", "click Panel-NewGame/Button-Slot-0", "wait 2");
-        GameManager game = GameManager.Instance;
-        game.CreateNewPlayer(GameLibrary.Instance.playersTypes[0], GameLibrary.Instance.playersClass[0], 0);
-        game.CreateNewPlayer(GameLibrary.Instance.playersTypes[1], GameLibrary.Instance.playersClass[1], 1);
-        game.AddQuestCompleted(game.currentCampaign.initialQuest.name);
-        game.place = place;
-        ScreenHelper.Instance.GetScreen("Panel-Master").SetActiveRecursively(false);
-        AlertWindow.alertCount = 0;   // static: alerts left open by an earlier game
-        play.Do("wait 2");
-        return play;
-    }
-
-    // The master's menu, then one of its buttons (Map, Camp, Inn)
-    static void Master(Play play, string button)
-    {
-        play.Do("click Panel-Scene/Master", "click Panel-Master/Button-" + button);
-    }
-
     // Selects a marker on the open map; a second call on the same marker travels
     static void Select(Play play, string placeName)
     {
@@ -58,11 +36,6 @@ public class TravelTests
         return quest;
     }
 
-    static string OpenAlert()
-    {
-        return Object.FindObjectsOfType<AlertWindow>().Select(a => a.name).FirstOrDefault();
-    }
-
     static int LitPaths()
     {
         return Object.FindObjectsOfType<DotPath>().Count(p => p.GetComponent<UISprite>().color == new Color(1f, 1f, 1f, 1f));
@@ -81,10 +54,10 @@ public class TravelTests
     [Fact]
     public void MapShowsThePlacesAndTravelsLegByLeg()
     {
-        using var play = Party("Place_Town");
+        using var play = Play.Party("Place_Town");
         GameManager game = GameManager.Instance;
         game.extraLucky = 10;   // every roll passes: a quiet road
-        Master(play, "Map");
+        play.Master("Map");
         string screen = play.Screen();
         foreach (string shown in new[] { "Town", "Fields", "Forest", "Cave" })
             Assert.Contains("[" + Nest + shown + "/icon]", screen);
@@ -118,13 +91,13 @@ public class TravelTests
     [Fact]
     public void TooLittleGoldGivesTheGetMoreGoldAlert()
     {
-        using var play = Party("Place_Town");
+        using var play = Play.Party("Place_Town");
         GameManager.Instance.gold = 10;
-        Master(play, "Map");
+        play.Master("Map");
         Select(play, "Forest");
         Select(play, "Forest");
         play.Do("wait 5");
-        Assert.Contains("[" + OpenAlert() + "/Button-GetGold]", play.Screen());
+        Assert.Contains("[" + Play.OpenAlert() + "/Button-GetGold]", play.Screen());
         Assert.Equal("Place_Town", GameManager.Instance.place);
         Assert.Equal(10, GameManager.Instance.gold);
     }
@@ -132,9 +105,9 @@ public class TravelTests
     [Fact]
     public void StopHaltsTheTripAtTheNextPlace()
     {
-        using var play = Party("Place_Town");
+        using var play = Play.Party("Place_Town");
         GameManager.Instance.extraLucky = 10;
-        Master(play, "Map");
+        play.Master("Map");
         Select(play, "Forest");
         Select(play, "Forest");
         play.Do("click Panel-Map/Button-Stop", "wait 8");
@@ -146,9 +119,9 @@ public class TravelTests
     [Fact]
     public void AQuestPlaceOffTheMapTakesThePartyStraightThere()
     {
-        using var play = Party("Place_Town");
+        using var play = Play.Party("Place_Town");
         StartQuest(play, "Quest_End");
-        Master(play, "Map");
+        play.Master("Map");
         Assert.Equal("Place_Lair", GameManager.Instance.place);
         Assert.DoesNotContain("Panel-Map", play.Screen());
     }
@@ -156,10 +129,10 @@ public class TravelTests
     [Fact]
     public void ALowRollOnTheRoadStartsABattleThenTheQuestArrives()
     {
-        using var play = Party("Place_Town");
+        using var play = Play.Party("Place_Town");
         Quest hunt = StartQuest(play, "Quest_Hunt");
         GameManager.Instance.extraLucky = -20;   // every roll fails
-        Master(play, "Map");
+        play.Master("Map");
         Select(play, "Fields");
         Select(play, "Fields");
         play.Do("wait 1");
@@ -167,7 +140,8 @@ public class TravelTests
         play.Do("wait 4");
         Assert.Equal("Place_Fields", GameManager.Instance.place);
         Assert.DoesNotContain("Panel-Map", play.Screen());
-        play.Do("click " + OpenAlert() + "/Button-Ok", "wait 2");
+        play.Answer("Ok");
+        play.Do("wait 2");
         Assert.True(MasterManager.Instance.battleMode);
         Assert.NotEmpty(GameManager.Instance.monsters);
         Assert.False(hunt.questAlert);
@@ -185,10 +159,10 @@ public class TravelTests
     [Fact]
     public void QuestsThatFightOnTheRoadSkipTheRoll()
     {
-        using var play = Party("Place_Town");
+        using var play = Play.Party("Place_Town");
         StartQuest(play, "Quest_Deliver");
         GameManager.Instance.extraLucky = -20;
-        Master(play, "Map");
+        play.Master("Map");
         Select(play, "Fields");
         Select(play, "Fields");
         for (int i = 0; i < 10; i++)
@@ -197,16 +171,16 @@ public class TravelTests
             play.Do("wait 0.5");
         }
         Assert.Equal("Place_Fields", GameManager.Instance.place);
-        Assert.NotNull(OpenAlert());   // the quest's own battle on the road
+        Assert.NotNull(Play.OpenAlert());   // the quest's own battle on the road
     }
 
     [Fact]
     public void TheEncounterThresholdFollowsPlaceAndPartyLevels()
     {
-        using var play = Party("Place_Fields");
+        using var play = Play.Party("Place_Fields");
         GameManager game = GameManager.Instance;
         game.extraLucky = 10;
-        Master(play, "Map");
+        play.Master("Map");
         Select(play, "Town");
         Select(play, "Town");
         for (int i = 0; i < 20; i++)
@@ -216,7 +190,7 @@ public class TravelTests
         }
 
         Place("Place_Fields").level = 30;   // far above the party: the most encounters, 10-20
-        Master(play, "Map");
+        play.Master("Map");
         Select(play, "Fields");
         Select(play, "Fields");
         string screen = play.Screen();
@@ -225,7 +199,7 @@ public class TravelTests
         play.Do("wait 10");
 
         foreach (Character player in game.players.Values) player.level = 10;   // far above the forest: the fewest, 2-20
-        Master(play, "Map");
+        play.Master("Map");
         Select(play, "Forest");
         Select(play, "Forest");
         Assert.Contains("labelChance: 2-20", play.Screen());
@@ -234,11 +208,11 @@ public class TravelTests
     [Fact]
     public void TheMapFindsTheShortestPath()
     {
-        using var play = Party("Place_Town");
+        using var play = Play.Party("Place_Town");
         Place("Place_Farmville").nearbyPlaces.Add("Place_Cave");
         Place("Place_Cave").nearbyPlaces.Add("Place_Farmville");
         GameManager.Instance.AddPlaceVisited("Place_Farmville");
-        Master(play, "Map");
+        play.Master("Map");
         Select(play, "Cave");
         Assert.Contains("&[000000]25", play.Screen());   // through the farm (10 + 15), not the fields and the forest (5 + 10 + 15)
         Assert.Equal(2, LitPaths());
@@ -251,14 +225,14 @@ public class TravelTests
     [Fact]
     public void CampingRestsTheLivingForFree()
     {
-        using var play = Party("Place_Fields");
+        using var play = Play.Party("Place_Fields");
         GameManager game = GameManager.Instance;
         Character hurt = game.players[0], dead = game.players[1];
         hurt.hpTarget = hurt.hp = 3;
         hurt.mpTarget = hurt.mp = 0;
         dead.isDead = true;
         dead.hpTarget = dead.hp = 0;
-        Master(play, "Camp");
+        play.Master("Camp");
         Assert.Contains("title: " + Language.Get("Rest_Camp_Title", "Interface"), play.Screen());
         play.Do("click Panel-Rest/Button-Rest", "wait 2");
         Assert.Equal(3 + Mathf.RoundToInt(hurt.maxHP * 0.5f), hurt.hpTarget);
@@ -273,11 +247,11 @@ public class TravelTests
     [Fact]
     public void TheInnRestsEveryoneForGold()
     {
-        using var play = Party("Place_Town");
+        using var play = Play.Party("Place_Town");
         GameManager game = GameManager.Instance;
         Character hurt = game.players[0];
         hurt.hpTarget = hurt.hp = 3;
-        Master(play, "Inn");
+        play.Master("Inn");
         Assert.EndsWith("&[000000]2", RestDescription());   // level 1 town, two players
         play.Do("click Panel-Rest/Button-Rest", "wait 2");
         Assert.Equal(hurt.maxHP, hurt.hpTarget);
@@ -287,16 +261,16 @@ public class TravelTests
     [Fact]
     public void TheInnCostsThePlaceLevelPerPlayerAndRefusesAShortPurse()
     {
-        using var play = Party("Place_Town");
+        using var play = Play.Party("Place_Town");
         GameManager game = GameManager.Instance;
         Place("Place_Town").level = 4;
         game.gold = 7;
         Character hurt = game.players[0];
         hurt.hpTarget = hurt.hp = 3;
-        Master(play, "Inn");
+        play.Master("Inn");
         Assert.EndsWith("&[000000]8", RestDescription());
         play.Do("click Panel-Rest/Button-Rest");
-        Assert.Contains("[" + OpenAlert() + "/Button-GetGold]", play.Screen());
+        Assert.Contains("[" + Play.OpenAlert() + "/Button-GetGold]", play.Screen());
         Assert.Equal(3, hurt.hpTarget);
         Assert.Equal(7, game.gold);
     }
@@ -304,8 +278,8 @@ public class TravelTests
     [Fact]
     public void RestingWhenNobodyNeedsItOnlyChats()
     {
-        using var play = Party("Place_Town");
-        Master(play, "Inn");
+        using var play = Play.Party("Place_Town");
+        play.Master("Inn");
         play.Do("click Panel-Rest/Button-Rest", "wait 1");
         string screen = play.Screen();
         Assert.Contains("Nobody here needed to rest.", screen);
@@ -317,10 +291,10 @@ public class TravelTests
     [Fact]
     public void MiningASpotPutsAGrindstoneInTheStash()
     {
-        using var play = Party("Place_Town");
+        using var play = Play.Party("Place_Town");
         GameManager game = GameManager.Instance;
         game.extraLucky = 10;
-        Master(play, "Map");
+        play.Master("Map");
         Trip(play, "Fields");
         Mining mining = Object.FindObjectsOfType<Mining>()[0];
         int[] spots = Enumerable.Range(0, mining.miningSpots.Count).Where(i => mining.miningSpots[i].active).ToArray();
@@ -340,10 +314,10 @@ public class TravelTests
     [Fact]
     public void AFailedDigFindsNothingAndTheSpotsAreKeptForTheSavedGame()
     {
-        using var play = Party("Place_Town");
+        using var play = Play.Party("Place_Town");
         GameManager game = GameManager.Instance;
         game.extraLucky = 10;
-        Master(play, "Map");
+        play.Master("Map");
         Trip(play, "Fields");
         Mining mining = Object.FindObjectsOfType<Mining>()[0];
         int spot = mining.miningSpots.FindIndex(s => s.active);

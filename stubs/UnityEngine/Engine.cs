@@ -175,9 +175,17 @@ namespace UnityEngine
             if (!obj) return;
             if (obj is GameObject go)
             {
-                foreach (GameObject g in go.Hierarchy().Reverse().ToList())
+                // As Unity does: OnDisable for the whole hierarchy, then OnDestroy, then the objects go
+                List<Component> all = go.Hierarchy().SelectMany(g => g.components).ToList();
+                foreach (MonoBehaviour mb in all.OfType<MonoBehaviour>().Where(mb => mb.running))
                 {
-                    foreach (Component c in g.components.ToArray()) DestroyComponent(c);
+                    mb.running = false;
+                    Call(mb, "OnDisable");
+                }
+                foreach (Component c in all) DestroyComponent(c, false);
+                foreach (Component c in all) c.destroyed = true;
+                foreach (GameObject g in go.Hierarchy().ToList())
+                {
                     g.destroyed = true;
                     objects.Remove(g);
                 }
@@ -185,13 +193,13 @@ namespace UnityEngine
             }
             else if (obj is Component c)
             {
-                DestroyComponent(c);
+                DestroyComponent(c, true);
                 c.gameObject.components.Remove(c);
             }
             else obj.destroyed = true;
         }
 
-        static void DestroyComponent(Component c)
+        static void DestroyComponent(Component c, bool now)
         {
             if (c is MonoBehaviour mb)
             {
@@ -199,7 +207,7 @@ namespace UnityEngine
                 if (mb.awoken) Call(mb, "OnDestroy");
                 Stop(mb);
             }
-            c.destroyed = true;
+            c.destroyed |= now;
         }
     }
 
