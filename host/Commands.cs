@@ -14,6 +14,16 @@ public class Commands
     /// <summary>Runs one command line; false on quit.</summary>
     public bool Run(string line)
     {
+        try { return Execute(line); }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+        {
+            output.WriteLine("bad command: " + line.Trim());
+            return true;
+        }
+    }
+
+    bool Execute(string line)
+    {
         string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return true;
         switch (words[0])

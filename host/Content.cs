@@ -276,6 +276,7 @@ public static class Content
         return MakeCharacter<PlayerCharacter>(name, 1, p =>
         {
             global::Build.Add<UISprite>("ClassSprite", p.transform);
+            p.isPlayer = true;
             p.passiveSkill = passive;
             p.hatOffset = new Vector3(0, 0.1f, 0);
             p.questPreRequesite = new List<string>(questPreRequesite);

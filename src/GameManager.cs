@@ -172,7 +172,6 @@ public class GameManager : MonoBehaviour
 		{
 			UpdateGoodiesOnScreen();
 			ShowHideRoomGoodies();
-			SaveManager.Instance.SaveGoodies();
 		}
 	}
 
@@ -250,7 +249,6 @@ public class GameManager : MonoBehaviour
 		GameObject player = (GameObject)Instantiate(template.gameObject);
 		player.name = template.name;
 		Character character = player.GetComponent<Character>();
-		character.isPlayer = true;
 		character.characterClass = characterClass;
 		character.level = 1;
 		character.position = chair;

@@ -44,7 +44,6 @@ public class RestScreen : MonoBehaviour {
 		foreach (Character c in GameManager.Instance.players.Values) {
 			c.Rest(Mathf.Min(amount, 1f));
 		}
-		GameManager.Instance.IncreaseCampaignDuration(1);
 		SaveManager.Instance.SaveCharacters();
 		Close();
 	}

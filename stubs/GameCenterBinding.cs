@@ -4,8 +4,6 @@ using System.Collections.Generic;
 public enum GameCenterLeaderboardTimeScope
 {
 	Today,
-	Week,
-	AllTime,
 }
 
 public class GameCenterBinding

@@ -9,9 +9,8 @@ namespace HTTP
 {
 	public class Request
 	{
-		public string method;
-		public string uri;
-		public byte[] bytes;
+		readonly string method;
+		readonly string uri;
 		public Response response;
 		public volatile bool isDone;
 		public Exception exception;
@@ -44,8 +43,8 @@ namespace HTTP
 			{
 				try
 				{
-					HttpResponseMessage message = await LocalHosts.Send(method, local, bytes, headers);
-					response = new Response((int)message.StatusCode, await message.Content.ReadAsByteArrayAsync());
+					HttpResponseMessage message = await LocalHosts.Send(method, local, null, headers);
+					response = new Response(await message.Content.ReadAsByteArrayAsync());
 				}
 				catch (Exception e)
 				{
@@ -58,12 +57,10 @@ namespace HTTP
 
 	public class Response
 	{
-		public int status;
-		public byte[] bytes;
+		readonly byte[] bytes;
 
-		public Response(int status, byte[] bytes)
+		public Response(byte[] bytes)
 		{
-			this.status = status;
 			this.bytes = bytes;
 		}
 
@@ -76,7 +73,7 @@ namespace HTTP
 	// The host mapping shared with UnityEngine.WWW. KNIGHTSPP_HOSTS = "hostname=127.0.0.1:port;other=127.0.0.1:port2".
 	internal static class LocalHosts
 	{
-		static readonly HttpClient client = new HttpClient();
+		static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false, AllowAutoRedirect = false });   // this machine only
 
 		// The same path and query on the mapped local address (http), or null and the error text Unity gives offline.
 		internal static Uri Map(string url, out string error)

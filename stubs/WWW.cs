@@ -49,7 +49,7 @@ namespace UnityEngine
 			});
 		}
 
-		public bool isDone
+		bool isDone
 		{
 			get { return done; }
 		}

@@ -58,7 +58,7 @@ public class QuestTests
     static string[] Balloons()
     {
         return Object.FindObjectsOfType<ChatBaloon>().Where(b => b.gameObject.activeInHierarchy)
-            .Select(b => (b.playerIndex >= 0 ? "Player " + b.playerIndex : b.target == Vector3.zero ? "Master" : "Monster") + ": " + b.textLabel.text)
+            .Select(b => (b.playerIndex >= 0 ? "Player " + b.playerIndex : b.target.Equals(Vector3.zero) ? "Master" : "Monster") + ": " + b.textLabel.text)
             .Concat(Object.FindObjectsOfType<ChatBaloonNPC>().Where(b => b.gameObject.activeInHierarchy)
                 .Select(b => b.name.Replace("(Clone)", "") + " " + b.sprite.spriteName + ": " + b.textLabel.text)).ToArray();
     }

@@ -17,7 +17,7 @@ public class StartTests
             + " smith " + game.blacksmith.level + "/" + game.blacksmith.experienceTarget
             + " stash " + string.Join(",", game.itemStash.Select(kv => kv.Key.name + kv.Key.levelRequirement + (kv.Key.currSufix ? kv.Key.currSufix.name : "") + "x" + kv.Value));
         foreach (Character c in game.allPlayers.OrderBy(c => c.position))
-            state += " | " + c.position + c.name + " " + c.characterClass.name + " L" + c.level + " " + c.hpTarget + "/" + c.mpTarget + " xp" + c.experienceTarget
+            state += " | " + c.position + c.name + " " + c.characterClass.name + " L" + c.level + " " + c.hpTarget + "/" + c.mpTarget + " of " + c.maxHP + "/" + c.maxMP + " xp" + c.experienceTarget
                 + " w" + c.weaponIndex + " a" + c.armorIndex + " sp" + c.skillPoints + (c.isDead ? " dead" : "")
                 + " [" + string.Join(",", c.equippedItems.Select(i => i ? i.name + (i.currPrefix ? i.currPrefix.name : "") : "-")) + "] "
                 + string.Join(",", c.skills.Select(s => s.skillName + s.level));

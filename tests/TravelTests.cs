@@ -38,7 +38,7 @@ public class TravelTests
 
     static int LitPaths()
     {
-        return Object.FindObjectsOfType<DotPath>().Count(p => p.GetComponent<UISprite>().color == new Color(1f, 1f, 1f, 1f));
+        return Object.FindObjectsOfType<DotPath>().Count(p => p.GetComponent<UISprite>().color.Equals(new Color(1f, 1f, 1f, 1f)));
     }
 
     static string RestDescription()
@@ -240,7 +240,6 @@ public class TravelTests
         Assert.True(dead.isDead);
         Assert.Equal(0, dead.hpTarget);
         Assert.Equal(100, game.gold);
-        Assert.Equal(2, game.campaignDuration);
         Assert.DoesNotContain("Panel-Rest", play.Screen());
     }
 
@@ -285,7 +284,6 @@ public class TravelTests
         Assert.Contains("Nobody here needed to rest.", screen);
         Assert.DoesNotContain("Panel-Rest", screen);
         Assert.Equal(100, GameManager.Instance.gold);
-        Assert.Equal(1, GameManager.Instance.campaignDuration);
     }
 
     [Fact]

@@ -5,14 +5,10 @@ public class UIWidget : MonoBehaviour
 {
 	public enum Pivot
 	{
-		TopLeft,
-		Top,
-		TopRight,
 		Left,
 		Center,
 		Right,
 		BottomLeft,
-		Bottom,
 		BottomRight,
 	}
 

@@ -16,7 +16,6 @@ namespace UnityEngine
         public bool playOnAwake = true;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
     }
 
     public class Collider : Component
@@ -31,8 +30,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public static Camera mainCamera { get { return main; } }
-        public static Camera main { get { return Engine.objects.Find(o => !o.isPrefab && o.GetComponent<Camera>() != null)?.GetComponent<Camera>(); } }
+        public static Camera mainCamera { get { return Engine.objects.Find(o => !o.isPrefab && o.GetComponent<Camera>() != null)?.GetComponent<Camera>(); } }
         public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
     }
 

@@ -18,7 +18,7 @@ namespace UnityEngine
             public float at;
         }
 
-        public static float step = 0.05f;
+        internal const float step = 0.05f;
         public static bool creatingPrefabs;
         internal static bool loading;
         internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -72,6 +72,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.Advance(step);
+            Coroutine[] due = coroutines.ToArray();   // those started during this frame wait for the next
             MonoBehaviour[] live = Live().ToArray();
             foreach (MonoBehaviour mb in live)
                 if (mb.running && !mb.started && !mb.destroyed)
@@ -85,9 +86,9 @@ namespace UnityEngine
             foreach (Pending p in invokes.Where(p => p.at <= Time.time).ToList())
             {
                 invokes.Remove(p);
-                if (p.owner && p.owner.gameObject.activeInHierarchy) Call(p.owner, p.method);
+                if (p.owner && p.owner.gameObject.activeInHierarchy && !p.owner.gameObject.isPrefab) Call(p.owner, p.method);
             }
-            foreach (Coroutine c in coroutines.ToArray()) c.Step();
+            foreach (Coroutine c in due) c.Step();
             coroutines.RemoveAll(c => c.done);
             foreach (MonoBehaviour mb in live)
                 if (mb.running && mb.started && !mb.destroyed) Call(mb, "LateUpdate");

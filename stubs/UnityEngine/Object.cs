@@ -43,7 +43,6 @@ namespace UnityEngine
         internal bool isPrefab;
         bool activeSelfFlag = true;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -144,11 +143,8 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
         public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, SendMessageOptions options) { gameObject.SendMessage(methodName, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObject.SendMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -174,7 +170,7 @@ namespace UnityEngine
         }
         public void StopAllCoroutines() { foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this)) c.done = true; }
         public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Pending { owner = this, method = methodName, at = Time.time + time }); }
-        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
+        internal void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
     }
 
     public class YieldInstruction { }
@@ -220,7 +216,7 @@ namespace UnityEngine
 
         internal void Advance()
         {
-            if (!owner || !owner.gameObject.activeInHierarchy) { done = true; return; }
+            if (!owner || !owner.gameObject.activeInHierarchy || owner.gameObject.isPrefab) { done = true; return; }
             try
             {
                 if (!routine.MoveNext()) { done = true; return; }

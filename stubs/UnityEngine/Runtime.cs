@@ -71,10 +71,8 @@ namespace UnityEngine
 
         static void Set(string key, string value) { Values[key] = value; dirty = true; }
         public static void SetString(string key, string value) { Set(key, value); }
-        public static void SetInt(string key, int value) { Set(key, value.ToString()); }
         public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
-        public static int GetInt(string key, int defaultValue = 0) { return int.TryParse(GetString(key, null), out int v) ? v : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0)
         {
             return float.TryParse(GetString(key, null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v) ? v : defaultValue;
@@ -106,7 +104,6 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> registry = new Dictionary<string, Object>();
 
         public static void Register(string path, Object asset) { registry[path] = asset; }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static Object Load(string path, Type type)
         {
             if (registry.TryGetValue(path, out Object asset) && type.IsInstanceOfType(asset)) return asset;
@@ -122,10 +119,10 @@ namespace UnityEngine
         public static void UnloadUnusedAssets() { }
     }
 
-    public enum KeyCode { None, Escape, Menu, M }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { Escape, Menu, M }
+    public enum TouchPhase { Moved, Ended }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Point }
 
     public struct Touch
     {
