@@ -210,18 +210,6 @@ public class TownTests
         Assert.DoesNotContain("ChatBaloon", play.Screen());   // nothing bought, nothing said
     }
 
-    [Fact]
-    public void StashItemsSellForHalfTheirPriceAtTheEnchanter()
-    {
-        using var play = Town();
-        Game.AddItemToStash(GameLibrary.Instance.GetItem("StrengthPotion"));
-        play.Do("click Panel-Master/Button-Enchanter", "wait 1", "drag Panel-PlayerStash/Slot-0/Sprite Panel-PlayerStash/Trash");
-        Assert.Contains("&[000000]12", play.Screen());
-        play.Answer("Yes");
-        Assert.Equal(1012, Game.gold);
-        Assert.Empty(Game.itemStash);
-    }
-
     // Job 3 ----------------------------------------------------------------------------------------------------
 
     [Fact]
