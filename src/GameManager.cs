@@ -323,6 +323,8 @@ public class GameManager : MonoBehaviour
 	// The same item (Item's ==) stacks; a new item needs a free slot of the 20
 	public void AddItemToStash(Item item)
 	{
+		if (item.NotYetRandomized)
+			item = item.NewItem();
 		Item key = FindInStash(item);
 		if (key != null)
 		{

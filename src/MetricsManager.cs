@@ -88,6 +88,8 @@ public class MetricsManager : MonoBehaviour {
 	}
 	
 	private string GetUserID () {
-		return PlayerPrefs.GetString("uniqueUserID", System.DateTime.Now.ToString("o")+"-"+Random.Range(0, 10)+""+Random.Range(0, 10)+""+Random.Range(0, 10)+""+Random.Range(0, 10));
+		string id = PlayerPrefs.GetString("uniqueUserID", System.DateTime.Now.ToString("o")+"-"+Random.Range(0, 10)+""+Random.Range(0, 10)+""+Random.Range(0, 10)+""+Random.Range(0, 10));
+		PlayerPrefs.SetString("uniqueUserID", id);
+		return id;
 	}
 }

@@ -12,6 +12,7 @@ public class RestScreen : MonoBehaviour {
 	void OnEnable() {
 		Place place = GameLibrary.Instance.GetCurrentPlace();
 		isInn = place.elements.haveInn;
+		transform.FindChild("Button-Tavern").gameObject.SetActive(isInn);
 		price = isInn ? Mathf.Max(1, place.Level) * GameManager.Instance.players.Count : 0;
 		title.text = Language.Get(isInn ? "Rest_Inn_Title" : "Rest_Camp_Title", "Interface");
 		description.text = Language.Get(isInn ? "Rest_Inn" : "Rest_Camp", "Interface") + (isInn ? " [F0D209]&[000000]" + Helper.NumberToHuman(price) : string.Empty);

@@ -163,7 +163,7 @@ public class SaveManager : MonoBehaviour
 			Crypt.Instance.setPlayerPrefs(GameManager.Instance.currentSavedGame + 
 									"player" + character.position + "_mp", character.mpTarget.ToString());
 			Crypt.Instance.setPlayerPrefs(GameManager.Instance.currentSavedGame + 
-									"player" + character.position + "_exp", character.experience.ToString());
+									"player" + character.position + "_exp", character.experienceTarget.ToString());
 			Crypt.Instance.setPlayerPrefs(GameManager.Instance.currentSavedGame + 
 									"player" + character.position + "_armorIndex", character.armorIndex.ToString());
 			Crypt.Instance.setPlayerPrefs(GameManager.Instance.currentSavedGame + 

@@ -365,6 +365,7 @@ public class PlatformTests
             JSONObject[] sent = server.received.Select(r => JSONObject.Parse(r.Substring(r.IndexOf('{')))).ToArray();
             Assert.All(server.received, r => Assert.StartsWith("POST /statistics/kopp ", r));
             Assert.All(sent, s => Assert.True(s.GetString("universe") == "steam" && s.GetString("game") == "kopp" && s.GetString("userid").Length > 0));
+            Assert.Single(sent.Select(s => s.GetString("userid")).Distinct());   // one install, one id across the restart
             string[] events = sent.SelectMany(s => s.GetArray("data")).Select(d => d.Obj.ToString()).ToArray();
             Assert.Contains(events, e => e.Contains("\"start-game\""));
             Assert.Contains(events, e => e.Contains("\"game-language\":\"en\""));

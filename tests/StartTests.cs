@@ -131,7 +131,7 @@ public class StartTests
             p.level = 3;
             p.hpTarget = 17;
             p.mpTarget = 9;
-            p.experienceTarget = p.experience = 42;
+            p.experienceTarget = 420;   // the HUD bar (experience) is still counting up to it
             p.weaponIndex = 1;
             p.armorIndex = 2;
             p.skills[1].level = 2;

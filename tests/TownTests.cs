@@ -172,12 +172,16 @@ public class TownTests
         Assert.Contains("itemLevel: Lv.1", screen);
         Assert.Contains("itemLevel: [DD2222]Lv.2", screen);   // above the party's level
         Assert.DoesNotContain(T("Item_Name_RatTail", "Items"), screen);
+        play.Do("click Panel-Enchanter/subwindow/listPanel/nest/EnchanterListItem(Clone)#0");   // the Ring, with random magic properties
+        play.Answer("Yes");
+        Item ring = Game.itemStash.Keys.Single();
+        Assert.True(ring.currPrefix || ring.currSufix);   // rolled as it enters the stash
 
         play.Do("click Panel-Enchanter/subwindow/Button-Tab-0", "wait 1",
             "click Panel-Enchanter/subwindow/listPanel/nest/EnchanterListItem(Clone)#0");
         Assert.Contains("Label-Title: Buy item", play.Screen());
         play.Answer("Yes");
-        Assert.Equal(990, Game.gold);
+        Assert.Equal(960, Game.gold);
         Assert.Equal(1, Play.InStash("HealthPotion"));
 
         play.Do("click Panel-Enchanter/subwindow/Button-Close");

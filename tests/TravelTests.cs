@@ -234,6 +234,7 @@ public class TravelTests
         dead.hpTarget = dead.hp = 0;
         play.Master("Camp");
         Assert.Contains("title: " + Language.Get("Rest_Camp_Title", "Interface"), play.Screen());
+        Assert.DoesNotContain("Button-Tavern", play.Screen());   // the tavern is the inn's
         play.Do("click Panel-Rest/Button-Rest", "wait 2");
         Assert.Equal(3 + Mathf.RoundToInt(hurt.maxHP * 0.5f), hurt.hpTarget);
         Assert.Equal(Mathf.RoundToInt(hurt.maxMP * 0.5f), hurt.mpTarget);
