@@ -50,8 +50,8 @@ public class BattleTests
         {
             play.Do("key M", "click Panel-Master/Button-Battle");
             string screen = play.Screen();
-            Assert.Contains("MonsterRat Lv.1", screen);
-            Assert.Contains("MonsterWolf Lv.2", screen);
+            Assert.Contains(GameLibrary.Instance.GetMonster("MonsterRat").charName + " Lv.1", screen);
+            Assert.Contains(GameLibrary.Instance.GetMonster("MonsterWolf").charName + " Lv.2", screen);
 
             play.Do("click Panel-Battle/nest/ListItem(Clone)#0", "click Panel-Battle/nest/ListItem(Clone)#1", "click Panel-Battle/nest/ListItem(Clone)#1");
             Assert.Equal(new[] { "MonsterRat", "MonsterWolf", "MonsterWolf" }, GameManager.Instance.monsters.OrderBy(m => m.Key).Select(m => m.Value.name));
