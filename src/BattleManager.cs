@@ -155,7 +155,7 @@ public class BattleManager : MonoBehaviour
         }
         if (monsterToPut != null)
         {
-            for (int i = 0; i < Random.Range(1, 4); i++)
+            for (int i = 0, count = Random.Range(1, 4); i < count; i++)
             {
                 Instance.AddMonster(monsterToPut);
             }
@@ -265,8 +265,9 @@ public class BattleManager : MonoBehaviour
                     monsterGold *= 2;
                     if (Random.Range(0f, 1f) < 0.2f)
                     {
-                        treasure += Random.Range(monster.Level / 2, monster.Level * 2);
-                        monsterGold += treasure;
+                        int found = Random.Range(monster.Level / 2, monster.Level * 2);
+                        treasure += found;
+                        monsterGold += found;
                     }
                     Achievement.report("knightspp.achievement.elitekill");
                 }
@@ -317,7 +318,6 @@ public class BattleManager : MonoBehaviour
             if (itemsDropped.Count == 0)
             {
                 // Random items
-                Random.seed = (int)Time.realtimeSinceStartup;
                 float r = Random.Range(0f, 1f);
                 if (r < (0.1f + GameManager.Instance.increaseItemFind) * GameManager.Instance.monsters.Count || isBoss)
                 {

@@ -284,7 +284,6 @@ public class BlacksmithScreen : MonoBehaviour
 		blacksmither.namePrefix = "interface_craft_work";
 		blockUserInteraction = true;
 		int itemIndex = weaponSelected?player.weaponIndex+1:player.armorIndex+1;
-		Random.seed = (int)Time.realtimeSinceStartup;
 		int rand 	= Random.Range(1,21);
 		int success = Mathf.Clamp(Mathf.RoundToInt((1f - GameManager.Instance.blacksmith.successRate)*20f),2,20);
 		

@@ -71,7 +71,7 @@ public class Character : MonoBehaviour
     public int Level { get { return level + (isPlayer ? 0 : GameManager.Instance.gamePlus*30) + (!isPlayer && isLevelBasedOnGroup ? GameManager.Instance.levelAvg : 0); } }
     public string charName { get { return Language.Get(this.name, "Characters"); } }
     public int attack { get {return Mathf.Max(this.characterClass.GetAttack(Level, isElite, !isPlayer) + PassiveAttack(), 1); } }
-    public float DmgRange { get { return dmgRange + GameManager.Instance.dmgRange; } }
+    public float DmgRange { get { return dmgRange + PassiveDmgRange(); } }
     public int maxHP { get { return Mathf.RoundToInt((this.characterClass.GetMaxHP(Level, isElite, !isPlayer) + PassiveMaxHP()) * (1.00f + PassiveHPPercentage())); } }
     public int maxMP { get { return Mathf.RoundToInt((this.characterClass.GetMaxMP(Level, isElite) + PassiveMaxMP()) * (1.00f + PassiveMPPercentage())); } }
     public int initiative { get { return characterClass.initiative + PassiveInitiative(); } }

@@ -140,7 +140,6 @@ public class ChatManager : MonoBehaviour
         if (!chatMap.ContainsKey(category) || chatMap[category].Count == 0)
             return;
 
-        Random.seed = (int)Time.realtimeSinceStartup;
         if (Random.Range(0.0f, 1.0f) < probability)
         {
             Chat chat = chatMap[category][Random.Range(0, chatMap[category].Count)];

@@ -67,7 +67,7 @@ public class DrawBackground : MonoBehaviour {
 		
 		Destroy(currBackground);
 		
-		currBackground = (GameObject)Instantiate(Resources.Load("Backgrounds/" + GameLibrary.Instance.GetCurrentPlace().backgroundImage, typeof(GameObject)));
+		currBackground = (GameObject)Instantiate(Resources.Load("Backgrounds/" + lastPlace, typeof(GameObject)));
 		currBackground.transform.parent = ScreenHelper.Instance.GetScreen("Panel-Background").transform;
 		currBackground.transform.localScale = Vector3.one;
 		currBackground.transform.localPosition = new Vector3(0, -35, 10);

@@ -63,7 +63,7 @@ public class Dungeon : Place
 			yield return host.StartCoroutine(BattleManager.Instance.BattleMode());
 			if (!MasterManager.Instance.runFromBattle && GameManager.Instance.PlayersAlive() > 0)
 			{
-				room.roomType = 1;
+				room.roomType = 4;
 				ChatManager.Instance.RandomChat(ChatCategory.DungeonSuccess, 1f);
 			}
 			else
@@ -74,7 +74,7 @@ public class Dungeon : Place
 		}
 		if (room.isKey)
 		{
-			room.roomType = 1;
+			room.roomType = 4;
 			foundKey = true;
 			ChatManager.Instance.RandomChat(ChatCategory.DungeonKey, 1f);
 			yield break;

@@ -36,6 +36,7 @@ public class EnchanterScreen : MonoBehaviour {
 			background.color = new Color(0.5f,0.5f,0.5f);
 		} else {
 			strangeGuy.SetActiveRecursively(false);
+			enchanterer.GetComponent<UISprite>().enabled = true;
 			background.color = Color.white;	
 		}
 		hasShopped = false;
@@ -238,10 +239,10 @@ public class EnchanterScreen : MonoBehaviour {
 			ChatManager.Instance.RandomChat(ChatCategory.ExitEnchanterAfterBuying, 1);
 		}
 		
-		ScreenHelper.Instance.GetScreen("Panel-PlayerStash").SetActiveRecursively(false);
 		if (!ScreenHelper.Instance.GetScreen("Panel-PlayerStash").active || landscapeMode) {
 			specialItems.Clear();
 			gameObject.SetActiveRecursively(false);
 		}
+		ScreenHelper.Instance.GetScreen("Panel-PlayerStash").SetActiveRecursively(false);
 	}
 }

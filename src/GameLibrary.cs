@@ -79,7 +79,7 @@ public class GameLibrary : MonoBehaviour
         }
 
         Debug.LogError("PLACE NOT FOUND! " + name);
-        return GetPlace(GameManager.Instance.currentCampaign.initialPlace);
+        return GetPlace(GameManager.Instance.currentCampaign != null ? GameManager.Instance.currentCampaign.initialPlace : campaigns[0].initialPlace);
     }
 
     public bool PlaceIsValid(string name)
@@ -100,7 +100,7 @@ public class GameLibrary : MonoBehaviour
         }
 
         Debug.LogError("PLACE NOT FOUND! " + name);
-        return GetPlace(campaigns[0].initialPlace);
+        return campaigns[0].places.Find(obj => obj.name == campaigns[0].initialPlace);
     }
 
     public Item GetItem ( string name )

@@ -130,7 +130,7 @@ public class HUD : MonoBehaviour
 					}
 					else if(experiencePlayersHUD[i].active)
 					{
-						StartCoroutine(DeactivateExperienceBars());
+						StartCoroutine(DeactivateExperienceBars(i));
 					}
 				}
 			}
@@ -249,14 +249,11 @@ public class HUD : MonoBehaviour
 		}	
 	}	
 	
-	private IEnumerator DeactivateExperienceBars()
+	private IEnumerator DeactivateExperienceBars(int index)
 	{
 		//wait 2 seconds, to allow the display to work properly before going back unactive.
 		yield return new WaitForSeconds(2);
 
-		foreach(GameObject go in experiencePlayersHUD)
-		{
-			go.SetActiveRecursively(false);
-		}
+		experiencePlayersHUD[index].SetActiveRecursively(false);
 	}
 }

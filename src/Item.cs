@@ -247,8 +247,8 @@ public class Item : MonoBehaviour
         string s = string.Empty;
         s += (Attack > 0 ? " +" + Attack + " " + GetText("Item_Attack") + ".": string.Empty);
         s += (Attack < 0 ? " " + Attack + " " + GetText("Item_Attack") + ".": string.Empty);
-        s += (Hp != 0 ? " +" + Hp + " " + GetText("Item_Health") + "." : string.Empty);
-        s += (Mp != 0 ? " +" + Mp + " " + GetText("Item_Magic") + "." : string.Empty);
+        s += (Hp != 0 ? (Hp > 0 ? " +" : " ") + Hp + " " + GetText("Item_Health") + "." : string.Empty);
+        s += (Mp != 0 ? (Mp > 0 ? " +" : " ") + Mp + " " + GetText("Item_Magic") + "." : string.Empty);
         s += (Initiative > 0 ? " +" + Initiative + " " + GetText("Item_Initiative") + "." : string.Empty);
         s += (Initiative < 0 ? " " + Initiative + " " + GetText("Item_Initiative") + "." : string.Empty);
         s += (Aggro > 0 ? " +" + Aggro + " " + GetText("Item_Aggro") + "." : string.Empty);
@@ -278,7 +278,7 @@ public class Item : MonoBehaviour
         s += (HpPercentage != 0 ? " +" + (HpPercentage * 100).ToString("0") + "% " + GetText("Item_HpPercentage") + "." : string.Empty);
         s += (MpPercentage != 0 ? " +" + (MpPercentage * 100).ToString("0") + "% " + GetText("Item_MpPercentage") + "." : string.Empty);
         s += (ExtraSkillDuration > 0 ? " +" + ExtraSkillDuration + " " + GetText("Item_ExtraSkillDuration") + "." : string.Empty);
-        s += (ExtraSkillDuration < 0 ? " -" + ExtraSkillDuration + " " + GetText("Item_ExtraSkillDuration") + "." : string.Empty);
+        s += (ExtraSkillDuration < 0 ? " " + ExtraSkillDuration + " " + GetText("Item_ExtraSkillDuration") + "." : string.Empty);
         s += (ExtraPotionEffect != 0 ? " +" + (ExtraPotionEffect * 100).ToString() + "% " + GetText("Item_ExtraPotionEffect") + "." : string.Empty);
         s += (Lucky > 0 ? " +" + Lucky + " " + GetText("Item_Lucky") + "." : string.Empty);
         s += (CauseImmunity ? " " + GetText("Item_CauseImmunity") + "." : string.Empty);

@@ -517,7 +517,6 @@ public class MapScreen : MonoBehaviour {
 			{
 				if(placeSelected.elements.isDungeon == false && placeSelected.monsters.Count > 0)
 				{
-					Random.seed = (int)Time.realtimeSinceStartup;
 					rand = Random.Range(1, 20+1);
 					StartCoroutine(Helper.RollDice(rand, probBattleEncounter, Helper.SPBonus()));
 
@@ -544,13 +543,13 @@ public class MapScreen : MonoBehaviour {
 					"easetype", iTween.EaseType.linear));
 
 			Destroy(go, 
-				rand < probBattleEncounter?  travelTime/2    : travelTime);
+				rand != 0 && rand < probBattleEncounter?  travelTime/2    : travelTime);
 			MediaLibrary.Instance.PlayAudio("effect_horse", 
-				rand < probBattleEncounter? travelTime/2    : travelTime);
+				rand != 0 && rand < probBattleEncounter? travelTime/2    : travelTime);
 
 			yield return new WaitForSeconds(travelTime/2);
 			
-			if(rand < probBattleEncounter)
+			if(rand != 0 && rand < probBattleEncounter)
 			{
 				Vector3 middle = PositionOnMap(Vector2.Lerp(placeSelected.position, GameLibrary.Instance.GetCurrentPlace().position, 0.5f));
 				// alert of random encounter

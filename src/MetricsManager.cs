@@ -34,7 +34,7 @@ public class MetricsManager : MonoBehaviour {
 		Hashtable header = new Hashtable();
 		header.Add("Content-Type", "application/vnd.publisher.telemetry+json");
 		
-		WWW www = new WWW("http://api.telemetry.example/statistics/kopp", Encoding.ASCII.GetBytes(sessionData.ToString()), header);
+		WWW www = new WWW("http://api.telemetry.example/statistics/kopp", Encoding.UTF8.GetBytes(sessionData.ToString()), header);
 	}
 	
 	public void SendStartSession () {

@@ -70,7 +70,6 @@ public class Mining : MonoBehaviour {
 		miningSpots[index].GetComponent<GUIButton>().enabled = false;
 		StartCoroutine(Hide(miningSpots[index].GetComponent<UISpriteAnimation>()));
 
-		Random.seed = (int)Time.timeSinceLevelLoad;
 		int dice = Random.Range(1, 21);
 
 		dice += Mathf.RoundToInt(20*GameManager.Instance.extraMiningChance);

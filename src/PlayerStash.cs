@@ -140,7 +140,7 @@ public class PlayerStash : MonoBehaviour {
 			}
 			
 		} else {
-			doubleClickTimer = 0;
+			doubleClickTimer = .5f;
 			
 			DeselectItem();
 			
@@ -294,7 +294,7 @@ public class PlayerStash : MonoBehaviour {
 		effect.GetComponent<UISprite>().MakePixelPerfect();
 		
 		if(GameLibrary.Instance.GetCurrentPlace().elements.haveEnchanter) {
-			GameManager.Instance.GainGold(Mathf.RoundToInt(Mathf.Max(trashItem.Price * 0.5f, 1f)));
+			GameManager.Instance.GainGold(Mathf.Max(trashItem.Price / 2, 1));
 		}
 		
 		ScreenHelper.Instance.GetScreen("Panel-PlayerStash").SendMessage("UpdateStash");

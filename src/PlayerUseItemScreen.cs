@@ -66,7 +66,7 @@ public class PlayerUseItemScreen : MonoBehaviour {
 			
 			Messenger.StopListen("choosePlayer", gameObject);
 
-			if(target == null) {
+			if(target == null || (selectedItem.resurrect && !target.isDead) || (!selectedItem.resurrect && target.isDead)) {
 				Cancel();
 				yield break;
 			}
@@ -170,6 +170,10 @@ public class PlayerUseItemScreen : MonoBehaviour {
 			
 			buttonY += 59;
 		}
+	}
+	
+	void OnDisable() {
+		Messenger.StopListen("choosePlayer", gameObject);
 	}
 	
 	

@@ -887,7 +887,7 @@ public class Quest : MonoBehaviour
 	
 	public string QuestNameId()
 	{
-		return (this.gameObject.name.EndsWith("(clone)")?
+		return (this.gameObject.name.EndsWith("(Clone)")?
 					this.gameObject.name.Substring(0, this.gameObject.name.Length-7):
 					this.gameObject.name);
 	}

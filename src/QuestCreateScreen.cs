@@ -101,19 +101,14 @@ public class QuestCreateScreen : MonoBehaviour {
 		}
 		else if(quests[questIndex].hasBattle)
 		{
-			List <Character> sortedBattleList = new List<Character>(quests[questIndex].battle);
-			sortedBattleList.RemoveAll((Character obj) => { return obj == null; });
-			
-			sortedBattleList.Sort((Character x, Character y) => { return (y.level - x.level); });
-			
-			Character mon = sortedBattleList[0];
+			Character mon = listBattles[whatIndex];
 			whatLabel.text = mon.charName + " (Lv. " + mon.Level.ToString() + ")";
 			
 			totalWhatCount = listBattles.Count;
 		}
 		else if(quests[questIndex].hasItem)
 		{
-			List<Quest> localListItem = GameLibrary.Instance.GetCurrentPlace().GetQuests().FindAll((Quest obj) => { return obj.questType == quests[questIndex].questType; });
+			List<Quest> localListItem = GameLibrary.Instance.GetCurrentPlace().GetQuests().FindAll((Quest obj) => { return obj.questType == quests[questIndex].questType && obj.what == listItems[whatIndex].name; });
 			
 			List<Character> monstersThatDrop = new List<Character>();
 			
@@ -171,7 +166,7 @@ public class QuestCreateScreen : MonoBehaviour {
 		if(quests[questIndex].hasBattle)
 			spritesMonsters.SetActiveRecursively(true);
 		
-		if(quests[questIndex].hasMonster)
+		else if(quests[questIndex].hasMonster)
 			spritesMonsters.SetActiveRecursively(true);
 		else if(quests[questIndex].hasItem)
 			spritesItems.SetActiveRecursively(true);
@@ -256,7 +251,7 @@ public class QuestCreateScreen : MonoBehaviour {
 		
 		foreach(Quest quest in GameLibrary.Instance.GetCurrentPlace().GetQuests())
 		{
-			if(quest.hasItem)
+			if(quest.hasItem && !listItems.Contains(GameLibrary.Instance.GetItem(quest.what)))
 			{
 				listItems.Add(GameLibrary.Instance.GetItem(quest.what));
 			}

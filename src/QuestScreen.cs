@@ -76,7 +76,6 @@ public class QuestScreen : MonoBehaviour {
 					GameManager.Instance.AddItemToStash(quest.prizeItem);
 					itemPrize.Add(quest.prizeItem);
 				} else {
-					UnityEngine.Random.seed = (int) Time.timeSinceLevelLoad;
 					float dice = UnityEngine.Random.Range(0f,1f);
 					if(dice < quest.increaseChanceEquip) {
 						itemPrize.Add(GameManager.Instance.RandomPrizeItem(ItemType.Equipment));
@@ -123,7 +122,7 @@ public class QuestScreen : MonoBehaviour {
 			closeBtn.SetActiveRecursively(true);
 			abandonBtn.SetActiveRecursively(true);
 			travelBtn.SetActiveRecursively(true);
-			GameManager.Instance.AddPlaceVisited(quest.deliveryPlace.name);
+			GameManager.Instance.AddPlaceVisited(quest.where.name);
 		} else if(quest.hasMonster && quest.questState == QuestState.Started) {
 			string str = Language.Get("Quest_Description_Battle", "Interface")
 				.Replace("[X]", "[00CC00]" + (quest.howMany - quest.currentHowMany) + "[000000]");
@@ -163,7 +162,7 @@ public class QuestScreen : MonoBehaviour {
 			abandonBtn.SetActiveRecursively(false);
 		}
 		
-		MasterManager.Instance.AnimateMasterSprite(true);
+		MasterManager.Instance.AnimateMasterSprite(gameObject.active);
 	}
 	
 	private void Close() {

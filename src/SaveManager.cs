@@ -132,7 +132,7 @@ public class SaveManager : MonoBehaviour
 				itemsSaveFile += "|";
 			}
 			
-			itemsSaveFile.TrimEnd(new char[]{'|'});
+			itemsSaveFile = itemsSaveFile.TrimEnd(new char[]{'|'});
 			
 			Crypt.Instance.setPlayerPrefs(GameManager.Instance.currentSavedGame + "itemStash", itemsSaveFile);
 		}
@@ -204,7 +204,7 @@ public class SaveManager : MonoBehaviour
 			{
 				skillLevelString += skill.skillName + ":" + skill.level + "|";
 			}
-			skillLevelString.TrimEnd(new char[]{'|'});
+			skillLevelString = skillLevelString.TrimEnd(new char[]{'|'});
 			Crypt.Instance.setPlayerPrefs(GameManager.Instance.currentSavedGame + 
 									"player" + character.position + "_skills", skillLevelString);
 			if (character.isDead)
@@ -327,7 +327,7 @@ public class SaveManager : MonoBehaviour
 			goodiesString += goodie.whenDeactivate.ToString("yyyy-MM-dd HH:mm") + "#";
 			goodiesString += (goodie.bought ? "1" : "0") + "|";
 		}
-		goodiesString.TrimEnd(new char[] { '|' });
+		goodiesString = goodiesString.TrimEnd(new char[] { '|' });
 		Crypt.Instance.setPlayerPrefs("Goodies", goodiesString);			
 	}	
 	

@@ -291,7 +291,7 @@ public class ShopScreen : MonoBehaviour
 					Achievement.report("knightspp.achievement.master5");
 				}
 
-				if(!GameManager.Instance.goodies.Exists(obj => !obj.bought))
+				if(!GameManager.Instance.goodies.Exists(obj => !obj.bought && obj != g))
 					Achievement.report("knightspp.achievement.allgoodies");
 
 				if(g.goodieType == GoodieType.DungeonMaster)

@@ -100,7 +100,7 @@ public class Skill : MonoBehaviour
 	public bool resurect;
 
 	public string SkillName {
-		get { return Language.Get ("Skill_Name_" + name, "Skills"); }
+		get { return Language.Get ("Skill_Name_" + name.Replace ("(Clone)", string.Empty), "Skills"); }
 	}
 
 	public string Description {
@@ -249,7 +249,7 @@ public class Skill : MonoBehaviour
 	}
 
 	public int RecoverMana {
-		get { return recoverMana + Mathf.RoundToInt (PerLevel (recoverManaPerlevel)) + MagicBonus; }
+		get { return recoverMana + Mathf.RoundToInt (PerLevel (recoverManaPerlevel)) + (recoverMana > 0 ? MagicBonus : 0); }
 	}
 
 	public float MpSteal {
@@ -285,7 +285,7 @@ public class Skill : MonoBehaviour
 	}
 
 	public int MagicBonus {
-		get { return damage != 0 ? Mathf.RoundToInt (caster != null ? caster.maxMP * 0.14f : 0) : 0; }
+		get { return Mathf.RoundToInt (caster != null ? caster.maxMP * 0.14f : 0); }
 	}
 
 	private float PerLevel (float value)
@@ -715,12 +715,12 @@ public class Skill : MonoBehaviour
 			desc = minDamage + "-" + maxDamage + " damage";
 		} else if (performAttack) {
 			float calcMinDamage = (caster.attack + AttackStats) * (1 - caster.DmgRange);
-			calcMinDamage += calcMinDamage * extraAttack;
+			calcMinDamage += calcMinDamage * ExtraAttack;
 			calcMinDamage += calcMinDamage * AttackBonus;
 			calcMinDamage = Mathf.RoundToInt (calcMinDamage);
 
 			float calcMaxDamage = (caster.attack + AttackStats) * (1 + caster.DmgRange);
-			calcMaxDamage += calcMaxDamage * extraAttack;
+			calcMaxDamage += calcMaxDamage * ExtraAttack;
 			calcMaxDamage += calcMaxDamage * AttackBonus;
 			calcMaxDamage = Mathf.RoundToInt (calcMaxDamage);
 

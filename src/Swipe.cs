@@ -22,8 +22,10 @@ public class Swipe : MonoBehaviour {
         }
         else if (Input.touchCount > 0)
         {
-            if (Input.GetTouch(0).phase == TouchPhase.Ended)
-                this.swipe(Input.GetTouch(0).deltaPosition);
+            if (Input.GetTouch(0).phase == TouchPhase.Began)
+                startPos = Input.GetTouch(0).position;
+            else if (Input.GetTouch(0).phase == TouchPhase.Ended)
+                this.swipe(startPos - Input.GetTouch(0).position);
         }
 	}
 

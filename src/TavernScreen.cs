@@ -200,6 +200,7 @@ public class TavernScreen : MonoBehaviour
 
 		Destroy(GameManager.Instance.tavernPlayers[ii].gameObject);
 		GameManager.Instance.tavernPlayers.RemoveAt(ii);
+		curr = Mathf.Max(Mathf.Min(curr, GameManager.Instance.tavernPlayers.Count-1), 0);
 		SaveManager.Instance.SaveCharacters();
 		PopulateTavern(false);
 

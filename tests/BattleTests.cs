@@ -136,8 +136,10 @@ public class BattleTests
 
             play.Do("click Panel-PlayerUseSkill/nest/ListItem-Skill(Clone)#1");
             Assert.Contains("Panel-PlayerChooseTarget", play.Screen());
+            foreach (Character m in GameManager.Instance.monsters.Values) m.mp = m.mpTarget = 0;
             play.Do("click Panel-Scene/MonsterSlot1", "wait 2");
             Assert.Equal(1, cleric.mpTarget);
+            Assert.All(GameManager.Instance.monsters.Values, m => Assert.Equal(0, m.mpTarget));   // damage gives the targets no mana
             Assert.All(GameManager.Instance.monsters.Values, m => Assert.True(m.hpTarget < m.maxHP));   // slot 1 and both neighbours
             Assert.Equal("", play.Errors);
         }
@@ -157,7 +159,7 @@ public class BattleTests
             int mana = cleric.mpTarget;
             play.Do("click Panel-PlayerBattle/Button-UseSkill", "click Panel-PlayerUseSkill/nest/ListItem-Skill(Clone)#0");
             play.Do("click Panel-Scene/Chair0", "wait 1");
-            Assert.Equal(10 + cleric.skills[0].Heal, warrior.hpTarget);
+            Assert.Equal(10 + 12 + Mathf.RoundToInt(cleric.maxMP * 0.14f), warrior.hpTarget);   // the cleric's magic adds to the heal
             Assert.Equal(mana - 4, cleric.mpTarget);
             Assert.False(cleric.myTurn);
             Assert.Equal("", play.Errors);

@@ -100,6 +100,7 @@ public class DungeonTests
             Assert.Equal(3, cave.rooms[1].roomType);
             shown = GoTo(play, 3);
             Assert.True(cave.foundKey);
+            Assert.Equal(4, cave.rooms[3].roomType);               // done, as a treasure room
             Assert.Contains("You found the key to the boss lair!", shown);
             OpenMap(play);
             Assert.Equal("icon-key", Icon(3).spriteName);
@@ -109,7 +110,7 @@ public class DungeonTests
             Assert.True(MasterManager.Instance.battleMode);
             Assert.Equal(new[] { "MonsterDragon" }, GameManager.Instance.monsters.Values.Select(m => m.name));
             Assert.Contains("The room is cleared.", Fight(play));
-            Assert.Equal(1, cave.rooms[6].roomType);
+            Assert.Equal(4, cave.rooms[6].roomType);
             Assert.Equal("", play.Errors);
         }
     }
@@ -172,12 +173,17 @@ public class DungeonTests
             play.Do("click Panel-Enchanter/subwindow/Button-Close");
             Assert.Empty(enchanter.specialItems);
             Assert.Equal(3, cave.vendorItems.Count);
+            Assert.False(enchanter.enchanterer.GetComponent<UISprite>().enabled);   // the merchant stands in for the enchanter
 
             foreach (Character c in GameManager.Instance.players.Values) c.hpTarget = 1;
             shown = GoTo(play, 5);
             Assert.Contains("A healing spring restores the party.", shown);
             foreach (Character c in GameManager.Instance.players.Values) Assert.Equal(c.maxHP, c.hpTarget);
             Assert.Equal(5, cave.roomIndex);
+
+            GameManager.Instance.place = "Place_Town";
+            play.Master("Enchanter");
+            Assert.True(enchanter.enchanterer.GetComponent<UISprite>().enabled);    // in town the enchanter is there again
             Assert.Equal("", play.Errors);
         }
     }

@@ -183,12 +183,16 @@ public class PlatformTests
         using (var play = new Play())
         {
             NewGameWithTwoPlayers(play);
-            play.Do("click Panel-Master/Button-System");
+            GameManager.Instance.place = "Place_Town";
+            play.Do("wait 3", "click Panel-Master/Button-System");
             Assert.Contains("[Panel-System/Button-SaveAndExit]", play.Screen());
             play.Do("click Panel-System/Button-SaveAndExit");
             Assert.True(GameManager.Instance.menuScreen);
             Assert.Contains("[Panel-Menu/Button-Continue]", play.Screen());
             Assert.Empty(GameManager.Instance.players);   // saved and off the table
+            play.Do("wait 3");
+            Transform background = ScreenHelper.Instance.GetScreen("Panel-Background").transform;
+            Assert.Equal(new[] { "place_room(Clone)" }, background.Cast<Transform>().Select(t => t.name));   // the menu in the room
         }
     }
 
@@ -382,13 +386,15 @@ public class PlatformTests
         GameCenterBinding.reportedScores.Clear();
         using (var play = new Play())
         {
-            play.Do("click Panel-Menu/Button-Shop", "click Panel-Shop/Button-Goodie-1", "click Panel-Shop/Button-Buy", "click Panel-Shop/Button-Close");   // a new master
+            foreach (Goodie goodie in GameManager.Instance.goodies) goodie.bought |= goodie.name != "Master_Yoga";
+            play.Do("click Panel-Menu/Button-Shop", "click Panel-Shop/Button-Goodie-1", "click Panel-Shop/Button-Buy", "click Panel-Shop/Button-Close");   // a new master, the last goodie
             Assert.Contains(new System.Collections.Generic.KeyValuePair<string, float>("knightspp.achievement.master1", 100f), GameCenterBinding.reportedAchievements);
             Assert.Contains(new System.Collections.Generic.KeyValuePair<string, float>("knightspp.achievement.master5", 20f), GameCenterBinding.reportedAchievements);
+            Assert.Contains("knightspp.achievement.allgoodies", GameCenterBinding.reportedAchievements.Select(a => a.Key));
 
             GameCenterBinding.reportedAchievements.Clear();
             play.Restart(splash: true);   // the splash syncs what was unlocked
-            Assert.Equal(2, GameCenterBinding.reportedAchievements.Count);
+            Assert.Equal(3, GameCenterBinding.reportedAchievements.Count);
             play.Do("wait 8");
 
             Crypt.Instance.setPlayerPrefs("knightspp.leaderboard.monsters", "5");   // killed before

@@ -401,6 +401,7 @@ public class QuestTests
             GameManager game = GameManager.Instance;
             CreateQuest(play, "Escort");
             Chat(play);
+            Assert.True(game.IsPlaceVisited("Place_Forest"));   // the quest's place shows on the map
 
             // Town to the forest through the fields: attacked in the fields, where the journey stops
             TravelTo(play, "Forest");

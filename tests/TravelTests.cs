@@ -168,6 +168,7 @@ public class TravelTests
         for (int i = 0; i < 10; i++)
         {
             Assert.Null(Game.Find("Panel-RollDice"));
+            Assert.Null(Game.Find("Panel-Map/Panel-MapScroll/Scrollable/RandomBattleAlert(Clone)"));   // no roll, no random battle
             play.Do("wait 0.5");
         }
         Assert.Equal("Place_Fields", GameManager.Instance.place);
@@ -332,5 +333,20 @@ public class TravelTests
         play.Do("click Panel-Menu/Button-Continue", "wait 3");
         Assert.Equal("Place_Fields", GameManager.Instance.place);
         Assert.Equal(left, Object.FindObjectsOfType<Mining>()[0].miningSpots.Select(s => s.active).ToArray());
+    }
+
+    [Fact]
+    public void TwoSpotsDugAtOnceRollTheirOwnDice()
+    {
+        using var play = Play.Party("Place_Fields");
+        Mining mining = Object.FindObjectsOfType<Mining>()[0];
+        mining.miningSpots[0].SetActiveRecursively(true);
+        mining.miningSpots[1].SetActiveRecursively(true);
+        GameManager.Instance.extraMiningChance = -0.2f;   // a find needs 10 or more on the dice
+        Random.seed = Enumerable.Range(0, 100).First(seed => { Random.seed = seed; return Random.Range(1, 21) >= 10 && Random.Range(1, 21) < 10; });
+        mining.miningSpots[0].SendMessage("OnClick");     // both tapped in the same frame
+        mining.miningSpots[1].SendMessage("OnClick");
+        play.Do("wait 5");
+        Assert.Equal(1, Play.InStash("Grindstone"));      // one find, one miss
     }
 }

@@ -120,13 +120,13 @@ namespace UnityEngine
     }
 
     public enum KeyCode { Escape, Menu, M }
-    public enum TouchPhase { Moved, Ended }
+    public enum TouchPhase { Began, Moved, Ended }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum FilterMode { Point }
 
     public struct Touch
     {
-        public Vector2 deltaPosition;
+        public Vector2 position, deltaPosition;
         public TouchPhase phase;
     }
 
