@@ -165,7 +165,6 @@ public class QuestCreateScreen : MonoBehaviour {
 		
 		if(quests[questIndex].hasBattle)
 			spritesMonsters.SetActiveRecursively(true);
-		
 		else if(quests[questIndex].hasMonster)
 			spritesMonsters.SetActiveRecursively(true);
 		else if(quests[questIndex].hasItem)

@@ -248,6 +248,26 @@ public class QuestTests
     }
 
     [Fact]
+    public void TheBattleTypeStepsThroughThePlacesBattles()
+    {
+        using (var play = InTown())
+        {
+            Quest ambush = GameManager.Instance.currentCampaign.quests.Find(q => q.name == "Quest_Ambush");
+            ambush.originPlaceName = "Place_Town";   // a second battle in town, against a wolf
+            ambush.preRequisites.Clear();
+            ambush.battle = new System.Collections.Generic.List<Character> { GameLibrary.Instance.GetMonster("MonsterWolf") };
+            Quest(play);
+            for (int i = 0; i < 8 && Label("Panel-QuestCreate/typeLabel") != Language.Get("Quest_Name_Battle", "DynamicDescriptions"); i++)
+                play.Do("click Panel-QuestCreate/Button-TypeNext");
+            Assert.Equal(GameLibrary.Instance.GetMonster("MonsterWolf").charName + " (Lv. 2)", Label("Panel-QuestCreate/whatLabel"));
+            play.Do("click Panel-QuestCreate/Button-WhatNext");
+            Assert.Equal(GameLibrary.Instance.GetMonster("MonsterGoblinChief").charName + " (Lv. 3)", Label("Panel-QuestCreate/whatLabel"));
+            play.Do("click Panel-QuestCreate/Button-Create", "wait 1");
+            Assert.Equal("Quest_End", GameManager.Instance.currentQuest.name);   // the battle shown is the one made
+        }
+    }
+
+    [Fact]
     public void PrerequisitesHideAQuestUntilCompleted()
     {
         using (var play = InTown())
