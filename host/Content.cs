@@ -1,4 +1,4 @@
-// Stands in for the game's prefabs (GameLibrary's inspector lists): the plainest content every job runs on,
+// Stands in for the game's prefabs (GameLibrary's inspector lists): the plainest content the whole game runs on,
 // made as prefab assets each boot. Names are the Language keys the game looks them up by.
 using System;
 using System.Collections.Generic;

@@ -42,7 +42,7 @@ public class BattleTests
             play.Do("click Panel-Scene/MonsterSlot" + FirstLivingMonster());
     }
 
-    // Job 1
+    // Choosing the monsters
     [Fact]
     public void TheBattleScreenPutsThePlacesMonstersInSlotsAndFights()
     {
@@ -85,7 +85,7 @@ public class BattleTests
         }
     }
 
-    // Job 2
+    // Turns: attacks, skills, items, running away
     [Fact]
     public void TurnsGoByInitiativeAndATappedMonsterIsAttacked()
     {
@@ -230,7 +230,7 @@ public class BattleTests
         }
     }
 
-    // Job 3
+    // Victory
     [Fact]
     public void VictorySharesTheExperienceAddsTheGoldAndLevelsUp()
     {
@@ -255,7 +255,7 @@ public class BattleTests
         }
     }
 
-    // Job 4
+    // Defeat and game over
     [Fact]
     public void DefeatWithoutGoldEndsInGameOverWhoseContinueRevivesTheParty()
     {
@@ -291,7 +291,7 @@ public class BattleTests
         }
     }
 
-    // Job 5
+    // Resurrection for gold
     [Fact]
     public void TappingADeadPlayersChairResurrectsForGold()
     {
@@ -325,7 +325,7 @@ public class BattleTests
         }
     }
 
-    // Job 6
+    // Elites and bosses
     [Fact]
     public void AnEliteMetOnTheRoadBringsItsMinions()
     {

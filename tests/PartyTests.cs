@@ -1,4 +1,4 @@
-// The party (issue 8): the player sheet and its skills, the stash and the equipment, using items outside battle.
+// The party: the player sheet and its skills, the stash and the equipment, using items outside battle.
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 10: the system panel, music, and the platform services (gold purchase, DLC, metrics, achievements, leaderboards).
+// The system panel, music, and the platform services (gold purchase, DLC, metrics, achievements, leaderboards).
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;

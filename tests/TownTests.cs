@@ -28,7 +28,7 @@ public class TownTests
 
     static Goodie Goodie(string name) { return Game.goodies.Find(g => g.name == name); }
 
-    // Job 1 ----------------------------------------------------------------------------------------------------
+    // The blacksmith -------------------------------------------------------------------------------------------
 
     [Fact]
     public void BlacksmithCraftsTheNextWeaponAndGainsExperience()
@@ -155,7 +155,7 @@ public class TownTests
         play.Answer("Close");
     }
 
-    // Job 2 ----------------------------------------------------------------------------------------------------
+    // The enchanter --------------------------------------------------------------------------------------------
 
     [Fact]
     public void EnchanterSellsAnItemIntoTheStash()
@@ -214,7 +214,7 @@ public class TownTests
         Assert.DoesNotContain("ChatBaloon", play.Screen());   // nothing bought, nothing said
     }
 
-    // Job 3 ----------------------------------------------------------------------------------------------------
+    // The room shop --------------------------------------------------------------------------------------------
 
     [Fact]
     public void ShopFromTheGameBuysAGoodieAndGoesBackToTheGame()
@@ -317,7 +317,7 @@ public class TownTests
         play.Answer("Close");
     }
 
-    // Job 4 ----------------------------------------------------------------------------------------------------
+    // The tavern -----------------------------------------------------------------------------------------------
 
     [Fact]
     public void TavernSendsAPlayerAwayAndBringsThemBack()
@@ -406,7 +406,7 @@ public class TownTests
         Assert.Empty(play.Errors);   // "no" sends the tavern a Cancel it does not have
     }
 
-    // Job 5 ----------------------------------------------------------------------------------------------------
+    // The strange guy ------------------------------------------------------------------------------------------
 
     [Fact]
     public void StrangeGuyResetsSkillsAndRemovesAPlayer()

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: travel on the map, random encounters on the road, rest (camp and inn), mining.
+// Travel on the map, random encounters on the road, rest (camp and inn), mining.
 public class TravelTests
 {
     const string Nest = "Panel-Map/Panel-MapScroll/Scrollable/Nest/";
