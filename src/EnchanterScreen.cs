@@ -118,7 +118,7 @@ public class EnchanterScreen : MonoBehaviour {
 					continue;
 				}
 			}
-			if ((tab == 0 && item.itemType == ItemType.Usable) || (tab == 1 && item.itemType == ItemType.None)) {
+			if ((tab == 0 && item.itemType == ItemType.Usable) || (tab == 1 && item.itemType == ItemType.Equipment)) {
 				currentItems.Add(item);
 				int index = currentItems.Count - 1;
 				

@@ -1,7 +1,5 @@
 public enum ItemType
 {
     Equipment,
-    Usable,
-    None = Equipment,
-    Gear = Equipment
+    Usable
 }

@@ -153,7 +153,7 @@ public class PlayerStash : MonoBehaviour {
 				
 				string txt = "[44AA11]" + item.itemName + "[CCCCCC] " + item.Description;
 				
-				if(item.itemType == ItemType.Gear) {
+				if(item.itemType == ItemType.Equipment) {
 					txt += "[AAAAAA] (Lv." + item.levelRequirement + ")";
 				}
 				
@@ -172,7 +172,7 @@ public class PlayerStash : MonoBehaviour {
 					Item item = currentStash[itemSelected];
 					string txt = "[44AA11]" + item.itemName + "[CCCCCC] " + item.Description;
 					
-					if(item.itemType == ItemType.Gear) {
+					if(item.itemType == ItemType.Equipment) {
 						txt += "[AAAAAA] (Lv." + item.levelRequirement + ")";
 					}
 					

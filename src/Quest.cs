@@ -873,7 +873,7 @@ public class Quest : MonoBehaviour
 				
 				Chat chat = new Chat();
 				chat.text = speakerText;
-				chat.speaker = (speakerSprite == "0"?Speaker.Npc:speakerSprite == "1"?Speaker.Party:speakerSprite == "2"?Speaker.Enemy:speakerSprite == "3"?Speaker.MasterNpc:Speaker.MasterPlayer);
+				chat.speaker = (speakerSprite == "0"?Speaker.NPCLeft:speakerSprite == "1"?Speaker.Player:speakerSprite == "2"?Speaker.Monster:speakerSprite == "3"?Speaker.NPCRight:Speaker.Master);
 				chat.NPCSprite = speakerId;
 				
 				list.Add(chat);

@@ -272,7 +272,7 @@ public class QuestCreateScreen : MonoBehaviour {
 		{
 			foreach(Quest quest in GameLibrary.Instance.GetCurrentPlace().GetQuests())
 			{
-				if(quest.questType == QuestType.Hunt)
+				if(quest.questType == QuestType.Slay)
 				{
 					if(quest.what.Length > 0)
 					{
@@ -392,7 +392,7 @@ public class QuestCreateScreen : MonoBehaviour {
 	
 	void WhatNext()
 	{
-		if(quests[questIndex].questType == QuestType.Hunt)
+		if(quests[questIndex].questType == QuestType.Slay)
 		{
 			whatIndex = Mathf.RoundToInt(Mathf.Repeat(whatIndex + 1, listMonsters.Count));
 		}
@@ -419,7 +419,7 @@ public class QuestCreateScreen : MonoBehaviour {
 	
 	void WhatPrevious()
 	{
-		if(quests[questIndex].questType == QuestType.Hunt)
+		if(quests[questIndex].questType == QuestType.Slay)
 		{
 			whatIndex = Mathf.RoundToInt(Mathf.Repeat(whatIndex - 1, listMonsters.Count));
 		}

@@ -6,6 +6,5 @@ public enum QuestType
     Battle,
     Deliver,
     Escort,
-    Rescue,
-    Hunt = Slay
+    Rescue
 }

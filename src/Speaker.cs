@@ -4,10 +4,5 @@ public enum Speaker
     Player,
     Monster,
     NPCLeft,
-    NPCRight,
-    Npc = NPCLeft,
-    MasterNpc = NPCRight,
-    Party = Player,
-    Enemy = Monster,
-    MasterPlayer = Master
+    NPCRight
 }
