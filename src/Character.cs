@@ -474,9 +474,9 @@ public class Character : MonoBehaviour
 
     public void MoveEquipment(int from, int to)
     {
-        Item aux = this.equippedItems[(int)to];
-        this.equippedItems[(int)to] = this.equippedItems[(int)from];
-        this.equippedItems[(int)from] = aux;
+        Item aux = this.equippedItems[to];
+        this.equippedItems[to] = this.equippedItems[from];
+        this.equippedItems[from] = aux;
 
         SaveManager.Instance.SaveCharacters();
         SaveManager.Instance.SaveItems();

@@ -223,8 +223,7 @@ public class Item : MonoBehaviour
                 if (CauseImmunity) {
                     player.Immune(Mathf.RoundToInt(Duration * (1.0f + player.PassiveExtraPotionEffect())));
                 }
-                GameObject go = null;
-                go = player.CreateEffect(BuffEffectName, true);
+                GameObject go = player.CreateEffect(BuffEffectName, true);
                 go.gameObject.name += "-buff";
                 newBuff.Activate(player, go);
             }

@@ -312,7 +312,7 @@ public class MapScreen : MonoBehaviour {
 				go.transform.parent = scrollable;
 				go.transform.localPosition = PositionOnMap(p.position) + Vector3.forward * 0.5f;
 				go.transform.localScale = 
-					new Vector3((int)(Mathf.RoundToInt(32 * Vector2.Distance(nearbyPlace.position, p.position)) * 24), 
+					new Vector3(Mathf.RoundToInt(32 * Vector2.Distance(nearbyPlace.position, p.position)) * 24, 
 					 			24, 
 								1);
 				
@@ -427,7 +427,7 @@ public class MapScreen : MonoBehaviour {
 		newPath.RemoveAt(0);
 		int travelPrice = 0;
 		newPath.ForEach(obj => travelPrice += obj.TravelPrice);
-		travelPrice = (int)Mathf.RoundToInt(travelPrice*(1-GameManager.Instance.lessTravelCost));
+		travelPrice = Mathf.RoundToInt(travelPrice*(1-GameManager.Instance.lessTravelCost));
 		return travelPrice;
 	}
 	

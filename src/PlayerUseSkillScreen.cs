@@ -46,10 +46,10 @@ public class PlayerUseSkillScreen : MonoBehaviour {
 			
 			UISprite icon = listItem.transform.FindChild("Icon").GetComponent<UISprite>();
 			icon.spriteName = skill.image;
-			((UISpriteAnimation)icon.GetComponent<UISpriteAnimation>()).namePrefix = skill.image;
+			icon.GetComponent<UISpriteAnimation>().namePrefix = skill.image;
 			icon.MakePixelPerfect();
 			
-			UILabel label = ((UILabel)listItem.transform.GetComponentInChildren<UILabel>());
+			UILabel label = listItem.transform.GetComponentInChildren<UILabel>();
 			label.text = skill.SkillName + " - MP: " + skill.ManaCost;
 			if(GameManager.Instance.players[playerIndex].mp < skill.ManaCost) {
 				Destroy(listItem.GetComponent<GUIButton>());

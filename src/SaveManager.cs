@@ -293,7 +293,7 @@ public class SaveManager : MonoBehaviour
 					if (myGoodie != null)
 					{
 						myGoodie.isActive = pair[1] == "1" ? true : false;
-						myGoodie.whenDeactivate = pair[2].ToString().Length > 5 ? DateTime.Parse(pair[2]) : DateTime.Now;
+						myGoodie.whenDeactivate = pair[2].Length > 5 ? DateTime.Parse(pair[2]) : DateTime.Now;
 						myGoodie.bought = pair[3] == "1" ? true : false;
 						
 						if ((DateTime.Now > myGoodie.whenDeactivate) && (myGoodie.Duration > 0) && (myGoodie.isActive))
@@ -424,7 +424,7 @@ public class SaveManager : MonoBehaviour
 			
 		if (Crypt.Instance.hasKey(GameManager.Instance.currentSavedGame + "Quest") && !GameManager.Instance.isInitialQuestNotCompleted())
 		{
-			Quest myQuest = GameLibrary.Instance.GetQuest(Crypt.Instance.getPlayerPrefs(GameManager.Instance.currentSavedGame + "Quest")) as Quest;
+			Quest myQuest = GameLibrary.Instance.GetQuest(Crypt.Instance.getPlayerPrefs(GameManager.Instance.currentSavedGame + "Quest"));
 			if (myQuest != null)
 			{				
 				GameObject quest = (GameObject) Instantiate( myQuest.gameObject );

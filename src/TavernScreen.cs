@@ -133,8 +133,6 @@ public class TavernScreen : MonoBehaviour
 
 	void AddToGroup()
 	{
-		int ii = curr;
-
 		if(GameManager.Instance.players.Count >= 5)
 		{
 			Helper.Alert(Language.Get("Tavern_Max_Title", "Interface"), Language.Get("Tavern_Max", "Interface"));
@@ -143,13 +141,13 @@ public class TavernScreen : MonoBehaviour
 
 		int pos = Helper.GetFirstEmptyChair();
 
-		Character ch = GameManager.Instance.tavernPlayers[ii];
+		Character ch = GameManager.Instance.tavernPlayers[curr];
 		ch.position = pos;
 		ch.transform.parent = GameManager.Instance.chairs[pos].transform.parent;
 
 		ch.transform.localPosition = GameManager.Instance.chairs[pos].transform.localPosition + Vector3.forward * 0.1f + Vector3.down * 20f;
 		GameManager.Instance.players.Add(pos, ch);
-		GameManager.Instance.tavernPlayers.RemoveAt(ii);
+		GameManager.Instance.tavernPlayers.RemoveAt(curr);
 		curr = Mathf.Max(Mathf.Min(curr, GameManager.Instance.tavernPlayers.Count-1), 0);
 
 		RearrangePlayersPosition();
@@ -182,11 +180,9 @@ public class TavernScreen : MonoBehaviour
 
 	void DeletePlayer()
 	{
-		int ii = curr;
-
 		if(GameManager.Instance.allPlayers.Count > 2)
 		{
-			Helper.Question(Language.Get("Tavern_ConfirmDelete_Title", "Interface"), Language.Get("Tavern_ConfirmDelete", "Interface") + " [339933]" + GameManager.Instance.tavernPlayers[ii].charName + ", " + GameManager.Instance.tavernPlayers[ii].characterClass.className + " [000000]?", gameObject, "ConfirmDeletePlayer", string.Empty);
+			Helper.Question(Language.Get("Tavern_ConfirmDelete_Title", "Interface"), Language.Get("Tavern_ConfirmDelete", "Interface") + " [339933]" + GameManager.Instance.tavernPlayers[curr].charName + ", " + GameManager.Instance.tavernPlayers[curr].characterClass.className + " [000000]?", gameObject, "ConfirmDeletePlayer", string.Empty);
 		}
 		else
 		{
@@ -196,10 +192,8 @@ public class TavernScreen : MonoBehaviour
 
 	void ConfirmDeletePlayer()
 	{
-		int ii = curr;
-
-		Destroy(GameManager.Instance.tavernPlayers[ii].gameObject);
-		GameManager.Instance.tavernPlayers.RemoveAt(ii);
+		Destroy(GameManager.Instance.tavernPlayers[curr].gameObject);
+		GameManager.Instance.tavernPlayers.RemoveAt(curr);
 		curr = Mathf.Max(Mathf.Min(curr, GameManager.Instance.tavernPlayers.Count-1), 0);
 		SaveManager.Instance.SaveCharacters();
 		PopulateTavern(false);
@@ -209,21 +203,18 @@ public class TavernScreen : MonoBehaviour
 
 	void ResetSkills()
 	{
-		int ii = curr;
-		Helper.Question(Language.Get("ResetPlayer_ConfirmReseting_Title", "Interface"), Language.Get("ResetPlayer_ConfirmReseting", "Interface") + " [339933]" + GameManager.Instance.tavernPlayers[ii].charName + ", " + GameManager.Instance.tavernPlayers[ii].characterClass.className + "[000000] - [F0D209]&50 ?", gameObject, "ConfirmResetSkills", "Cancel");
+		Helper.Question(Language.Get("ResetPlayer_ConfirmReseting_Title", "Interface"), Language.Get("ResetPlayer_ConfirmReseting", "Interface") + " [339933]" + GameManager.Instance.tavernPlayers[curr].charName + ", " + GameManager.Instance.tavernPlayers[curr].characterClass.className + "[000000] - [F0D209]&50 ?", gameObject, "ConfirmResetSkills", "Cancel");
 	}
 
 	void ConfirmResetSkills()
 	{
-		int ii = curr;
-
 		if(!GameManager.Instance.SpendGold(50))
 		{
 			Helper.AlertGetMoreGold(Language.Get("OutOfGold", "Interface"), Language.Get("ResetPlayer_NotEnoughGold", "Interface"));
 			return;
 		}
 		
-		Character ch = GameManager.Instance.tavernPlayers[ii];
+		Character ch = GameManager.Instance.tavernPlayers[curr];
 		int skillPoints = 0;
 		foreach(Skill sk in ch.skills)
 		{
