@@ -221,19 +221,19 @@ public class BlacksmithScreen : MonoBehaviour
 		if (blockUserInteraction)
 			return;
 		
-		int registerCount = 0;
-		foreach (Item register in GameManager.Instance.itemStash.Keys)
-			if (register.name == "Grindstone")
+		int grindstoneCount = 0;
+		foreach (Item stashItem in GameManager.Instance.itemStash.Keys)
+			if (stashItem.name == "Grindstone")
 			{
-				registerCount = GameManager.Instance.itemStash[register];
+				grindstoneCount = GameManager.Instance.itemStash[stashItem];
 				break;
 			}
 
-		if (registerCount > 0)
+		if (grindstoneCount > 0)
 		{
 			string questionBody = Language.Get("Blacksmith_ImproveSuccess","Interface");
 			questionBody = questionBody.Replace("[Grindstone]", "[aa0000]"+GameLibrary.Instance.GetItem("Grindstone").itemName+"[000000]");
-			questionBody = questionBody.Replace("[X]", registerCount.ToString());
+			questionBody = questionBody.Replace("[X]", grindstoneCount.ToString());
 
 			Helper.Question(Language.Get("Blacksmith_Improve_Title","Interface"),questionBody,gameObject,"ConfirmUpgrade");
 		}

@@ -26,10 +26,10 @@ public class DrawBackground : MonoBehaviour {
 	
 	void FixedUpdate() {
 		
-        string de = GameManager.Instance.menuScreen ? "place_room" : GameLibrary.Instance.GetPlace(GameManager.Instance.place).backgroundImage;
-        if (lastPlace != de)
+        string backgroundImage = GameManager.Instance.menuScreen ? "place_room" : GameLibrary.Instance.GetPlace(GameManager.Instance.place).backgroundImage;
+        if (lastPlace != backgroundImage)
         {
-            lastPlace = de;
+            lastPlace = backgroundImage;
             StartCoroutine(ChangeBackground());
         }
 	}

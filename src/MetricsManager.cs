@@ -42,26 +42,26 @@ public class MetricsManager : MonoBehaviour {
 		data.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
 		data.Add("event", "start-game");
 		
-		JSONObject data2 = new JSONObject();
-		data2.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
-		data2.Add("event", "meta");
-		data2.Add("game-language", Language.CurrentLanguage().ToString().ToLower());
+		JSONObject gameLanguage = new JSONObject();
+		gameLanguage.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
+		gameLanguage.Add("event", "meta");
+		gameLanguage.Add("game-language", Language.CurrentLanguage().ToString().ToLower());
 		
-		JSONObject data3 = new JSONObject();
-		data3.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
-		data3.Add("event", "meta");
-		data3.Add("os-language", Application.systemLanguage.ToString());
+		JSONObject osLanguage = new JSONObject();
+		osLanguage.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
+		osLanguage.Add("event", "meta");
+		osLanguage.Add("os-language", Application.systemLanguage.ToString());
 		
-		JSONObject data4 = new JSONObject();
-		data4.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
-		data4.Add("event", "meta");
-		data4.Add("os-version", System.Environment.OSVersion.Platform.ToString());
+		JSONObject osVersion = new JSONObject();
+		osVersion.Add("timestamp", System.DateTime.Now.ToString("o").Substring(0, 23));
+		osVersion.Add("event", "meta");
+		osVersion.Add("os-version", System.Environment.OSVersion.Platform.ToString());
 		
 		JSONArray sessionData = new JSONArray();
 		sessionData.Add(data);
-		sessionData.Add(data2);
-		sessionData.Add(data3);
-		sessionData.Add(data4);
+		sessionData.Add(gameLanguage);
+		sessionData.Add(osLanguage);
+		sessionData.Add(osVersion);
 		Send(sessionData);
 	}
 	

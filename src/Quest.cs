@@ -833,9 +833,9 @@ public class Quest : MonoBehaviour
 	
 	public void PopulateChatType(List<Chat> list, string chatType)
 	{
-		int i = 0;
-		string j = string.Empty;
-		PopulateChatType(list, chatType, ref j, ref i);
+		int teleportIndex = 0;
+		string teleportPlace = string.Empty;
+		PopulateChatType(list, chatType, ref teleportPlace, ref teleportIndex);
 	}
 	
 	public void PopulateChatType(List<Chat> list, string chatType, ref string teleportPlace, ref int teleportIndex)
@@ -858,7 +858,7 @@ public class Quest : MonoBehaviour
 				string speakerId = Language.Get(translateId,campaignName);
 
 				Language.SwitchLanguage("AB");
-				string speakerSprite = Language.Get(translateId,campaignName);
+				string speakerType = Language.Get(translateId,campaignName);
 
 				Language.SwitchLanguage("AS");
 				string speakerTeleportPlace = Language.Get(translateId,campaignName);	
@@ -873,7 +873,7 @@ public class Quest : MonoBehaviour
 				
 				Chat chat = new Chat();
 				chat.text = speakerText;
-				chat.speaker = (speakerSprite == "0"?Speaker.NPCLeft:speakerSprite == "1"?Speaker.Player:speakerSprite == "2"?Speaker.Monster:speakerSprite == "3"?Speaker.NPCRight:Speaker.Master);
+				chat.speaker = (speakerType == "0"?Speaker.NPCLeft:speakerType == "1"?Speaker.Player:speakerType == "2"?Speaker.Monster:speakerType == "3"?Speaker.NPCRight:Speaker.Master);
 				chat.NPCSprite = speakerId;
 				
 				list.Add(chat);

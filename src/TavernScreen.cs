@@ -57,13 +57,13 @@ public class TavernScreen : MonoBehaviour
 				Destroy(t.gameObject);
 		}
 
-		int i2 = 0;
+		int slotIndex = 0;
 		foreach(Character ch in GameManager.Instance.tavernPlayers)
 		{
 			GameObject go = (GameObject) Instantiate(slotPrefab);
 			go.transform.parent = slotNest;
 			go.transform.localScale = Vector3.one;
-			go.transform.localPosition = new Vector3(i2 * 85f, 0f, 0f);
+			go.transform.localPosition = new Vector3(slotIndex * 85f, 0f, 0f);
 
 			UISprite charSprt = go.transform.FindChild("charSprite").GetComponent<UISprite>();
 			UISprite classSprt = go.transform.FindChild("classSprite").GetComponent<UISprite>();
@@ -78,9 +78,9 @@ public class TavernScreen : MonoBehaviour
 			classSprt.transform.localScale = classSprt.transform.localScale * 3f;
 
 			GUIButton btn = go.GetComponent<GUIButton>();
-			btn.value = i2;
+			btn.value = slotIndex;
 
-			i2++;
+			slotIndex++;
 		}
 
 		ShowCurrent(newPlayerOnTavern);
@@ -170,11 +170,11 @@ public class TavernScreen : MonoBehaviour
 
 	void RearrangePlayersPosition()
 	{
-		int i3 = 5;
-		foreach(Character ch2 in GameManager.Instance.tavernPlayers)
+		int position = 5;
+		foreach(Character ch in GameManager.Instance.tavernPlayers)
 		{
-			ch2.position = i3;
-			i3++;
+			ch.position = position;
+			position++;
 		}
 	}
 
